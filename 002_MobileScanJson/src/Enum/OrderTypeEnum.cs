@@ -1,0 +1,10 @@
+namespace MobileScan.Json.Enum
+{
+    public enum OrderTypeEnum
+    {
+        /// <summary>
+        /// HotShot orders are the ones requested through HotShotOrderIds.
+        /// </summary>
+        Routed = 0, HotShot = 1
+    }
+}

@@ -1,0 +1,10 @@
+namespace MobileScan.Shared.Interfaces
+{
+    /// <summary>
+    /// Gives stored entities a common integer key.
+    /// </summary>
+    public interface IBaseEntity
+    {
+        int Id { get; set; }
+    }
+}

@@ -57,7 +57,7 @@ namespace MobileScan.AndroidUI.Activities
 			prevButton.Click += PrevButtonClicked;
 
 			ImageButton nextButton = FindViewById<ImageButton>(Resource.Id.itemScan_nextBtn);
-			if (order.OrderClass == OrderClassEnum.EmptyBin || order.OrderClass == OrderClassEnum.LoadScan)
+			if (order.OrderClass == OrderClassEnum.EmptyBin || order.OrderClass == OrderClassEnum.Load)
 			{
 				nextButton.SetImageResource(Resource.Drawable.done);
 			}
@@ -230,7 +230,7 @@ namespace MobileScan.AndroidUI.Activities
 				return;
 			}
 
-			if (order.OrderClass == OrderClassEnum.EmptyBin || order.OrderClass == OrderClassEnum.LoadScan)
+			if (order.OrderClass == OrderClassEnum.EmptyBin || order.OrderClass == OrderClassEnum.Load)
 			{
 
 				if (order.OrderClass == OrderClassEnum.EmptyBin)
@@ -239,11 +239,11 @@ namespace MobileScan.AndroidUI.Activities
 					order.LastName = App.Current.DriverId;
 				}
 
-				if (order.OrderClass == OrderClassEnum.LoadScan)
+				if (order.OrderClass == OrderClassEnum.Load)
 				{
-					// Inside this branch the OrderClass is always LoadScan, so otherType is always
-					// Normal.
-					var otherType = order.OrderClass == OrderClassEnum.LoadScan ? OrderClassEnum.Normal : OrderClassEnum.LoadScan;
+					// Inside this branch the OrderClass is always Load, so otherType is always
+					// Delivery.
+					var otherType = order.OrderClass == OrderClassEnum.Load ? OrderClassEnum.Delivery : OrderClassEnum.Load;
 					var otherOrder = App.Current.Db.Order.Get(order.ServerPkid, otherType);
 					if (otherOrder != null)
 					{
@@ -257,7 +257,7 @@ namespace MobileScan.AndroidUI.Activities
 							{
 								continue;
 							}
-							// Matches by barcode in the paired Normal order, or creates a new item
+							// Matches by barcode in the paired Delivery order, or creates a new item
 							// there. Each qualifying item of this load scan becomes an expected
 							// item of that order, with ExpectedPieces taken from the pieces
 							// handled here.
@@ -267,7 +267,7 @@ namespace MobileScan.AndroidUI.Activities
 							// Exception. Anything else arrives as not yet scanned, with zero
 							// actual pieces.
 							editItem.ActualPieces = string.IsNullOrEmpty(curItem.ExceptionCode) ? 0 : 1;
-							editItem.Scanned = string.IsNullOrEmpty(curItem.ExceptionCode) ? ItemScannedEnum.NotScanned : ItemScannedEnum.Exception;
+							editItem.Scanned = string.IsNullOrEmpty(curItem.ExceptionCode) ? ItemScannedEnum.No : ItemScannedEnum.Exception;
 							editItem.ExpectedPieces = curItem.ActualPieces;
 							editItem.Description = curItem.Description;
 							editItem.ExceptionCode = curItem.ExceptionCode;
@@ -289,7 +289,7 @@ namespace MobileScan.AndroidUI.Activities
 
 				// Merged orders are saved from this order so they pick up the completion state as
 				// well.
-				if (order.OrderMerge == OrderMergeEnum.MergeOrder)
+				if (order.OrderMerge == OrderMergeEnum.MergedPrimary)
 				{
 					App.Current.Db.Order.SaveMergedOrdersFromOrder(order);
 				}
@@ -375,7 +375,7 @@ namespace MobileScan.AndroidUI.Activities
 			var item = adapter.FindMatchingItem(eventArgs.Barcode);
 			if (item != null)
 			{
-				item.Scanned = ItemScannedEnum.Scanned;
+				item.Scanned = ItemScannedEnum.Yes;
 				item.ScannedDateTime = Utility.CurrentDateTime();
 				item.ActualPieces = 1;
 				SaveItem(item, false);
@@ -535,7 +535,7 @@ namespace MobileScan.AndroidUI.Activities
 					ExceptionCode = string.Empty,
 					Expected = false,
 					OrderId = orderId,
-					Scanned = ItemScannedEnum.Scanned,
+					Scanned = ItemScannedEnum.Yes,
 					ScannedDateTime = Utility.CurrentDateTime(),
 					ActualPieces = 1,
 					ExpectedPieces = 0,
@@ -644,7 +644,7 @@ namespace MobileScan.AndroidUI.Activities
 			var adapter = new ArrayAdapter(this, Android.Resource.Layout.SelectDialogItem, optionList);
 			// The header with name and address is shown only for EmptyBin or merged orders, where
 			// items can belong to different orders.
-			var barcodeHeaderTextView = order.OrderClass == OrderClassEnum.EmptyBin || order.OrderMerge == OrderMergeEnum.MergeOrder ? GetBarcodeHeaderTextView(item) : null;
+			var barcodeHeaderTextView = order.OrderClass == OrderClassEnum.EmptyBin || order.OrderMerge == OrderMergeEnum.MergedPrimary ? GetBarcodeHeaderTextView(item) : null;
 
 			if (barcodeHeaderTextView != null)
 			{
@@ -691,7 +691,7 @@ namespace MobileScan.AndroidUI.Activities
 					OrderId = order.Id,
 					TmsOrderId = order.TmsOrderId,
 					ExpectedPieces = 0,
-					Scanned = ItemScannedEnum.ManuallyScanned,
+					Scanned = ItemScannedEnum.Manual,
 					ScannedDateTime = Utility.CurrentDateTime(),
 					ActualPieces = itemAddResult.Total
 				};
@@ -702,7 +702,7 @@ namespace MobileScan.AndroidUI.Activities
 		{
 			HideScanditScan();
 			var builder = new AlertDialog.Builder(this);
-			var barcodeHeaderTextView = order.OrderClass == OrderClassEnum.EmptyBin || order.OrderMerge == OrderMergeEnum.MergeOrder ? GetBarcodeHeaderTextView(item) : null;
+			var barcodeHeaderTextView = order.OrderClass == OrderClassEnum.EmptyBin || order.OrderMerge == OrderMergeEnum.MergedPrimary ? GetBarcodeHeaderTextView(item) : null;
 			if (barcodeHeaderTextView != null)
 			{
 				builder.SetCustomTitle(barcodeHeaderTextView);
@@ -731,7 +731,7 @@ namespace MobileScan.AndroidUI.Activities
 		{
 			HideScanditScan();
 			var builder = new AlertDialog.Builder(this);
-			var barcodeHeaderTextView = order.OrderClass == OrderClassEnum.EmptyBin || order.OrderMerge == OrderMergeEnum.MergeOrder ? GetBarcodeHeaderTextView(item) : null;
+			var barcodeHeaderTextView = order.OrderClass == OrderClassEnum.EmptyBin || order.OrderMerge == OrderMergeEnum.MergedPrimary ? GetBarcodeHeaderTextView(item) : null;
 			if (barcodeHeaderTextView != null)
 			{
 				builder.SetCustomTitle(barcodeHeaderTextView);
@@ -744,7 +744,7 @@ namespace MobileScan.AndroidUI.Activities
 			builder.SetNegativeButton("Cancel", (o, args) => { });
 			builder.SetPositiveButton("Ok", (o, args) => 
 					{
-						item.Scanned = ItemScannedEnum.NotScanned;
+						item.Scanned = ItemScannedEnum.No;
 						item.ActualPieces = 0;
 						SaveItem(item, false);
 					});
@@ -755,7 +755,7 @@ namespace MobileScan.AndroidUI.Activities
 		{
 			HideScanditScan();
 			var builder = new AlertDialog.Builder(this);
-			var barcodeHeaderTextView = order.OrderClass == OrderClassEnum.EmptyBin || order.OrderMerge == OrderMergeEnum.MergeOrder ? GetBarcodeHeaderTextView(item) : null;
+			var barcodeHeaderTextView = order.OrderClass == OrderClassEnum.EmptyBin || order.OrderMerge == OrderMergeEnum.MergedPrimary ? GetBarcodeHeaderTextView(item) : null;
 			if (barcodeHeaderTextView != null)
 			{
 				builder.SetCustomTitle(barcodeHeaderTextView);
@@ -764,7 +764,7 @@ namespace MobileScan.AndroidUI.Activities
 			{
 				builder.SetTitle(item.Barcode);	
 			}
-			var exceptionCode = App.Current.Db.ExceptionCode.GetExceptionByCode(item.ExceptionCode, LanguageEnum.EN, order.ExceptionKey);
+			var exceptionCode = App.Current.Db.ExceptionCode.GetExceptionByCode(item.ExceptionCode, LanguageEnum.English, order.ExceptionKey);
 			var exceptionDescription = exceptionCode != null ? exceptionCode.Description : item.ExceptionCode;
 			builder.SetMessage(string.Format("Remove exception\n\"{0}\"?", exceptionDescription));
 			builder.SetNegativeButton("Cancel", (o, args) => { });
@@ -772,7 +772,7 @@ namespace MobileScan.AndroidUI.Activities
 					{
 						item.ExceptionCode = string.Empty;
 						item.ActualPieces = 0;
-						item.Scanned = ItemScannedEnum.NotScanned;
+						item.Scanned = ItemScannedEnum.No;
 						SaveItem(item, false);
 					});
 			builder.Show();
@@ -792,7 +792,7 @@ namespace MobileScan.AndroidUI.Activities
 			builder.SetAdapter(adapter, (sender, args) =>
 				{
 					item.ManualScanReason = optionList[args.Which];
-					item.Scanned = ItemScannedEnum.ManuallyScanned;
+					item.Scanned = ItemScannedEnum.Manual;
 					item.ScannedDateTime = Utility.CurrentDateTime();
 					// A manual scan marks all expected pieces as received, unlike a barcode scan,
 					// which sets exactly one piece.
@@ -819,7 +819,7 @@ namespace MobileScan.AndroidUI.Activities
 				return;
 			}
 
-			if (item.Scanned == ItemScannedEnum.ManuallyScanned && item.Expected)
+			if (item.Scanned == ItemScannedEnum.Manual && item.Expected)
 			{
 				MarkAsNotScanned(item);
 				return;
@@ -831,7 +831,7 @@ namespace MobileScan.AndroidUI.Activities
 				return;
 			}
 
-			if (item.Scanned == ItemScannedEnum.NotScanned && item.Expected)
+			if (item.Scanned == ItemScannedEnum.No && item.Expected)
 			{
 				DisplayBarcodeScanOptions(item);
 				return;
@@ -843,8 +843,8 @@ namespace MobileScan.AndroidUI.Activities
 			// EmptyBin orders offer only load-scan exception codes. Other orders offer item
 			// exception codes.
 			var listAdapter = order.OrderClass == OrderClassEnum.EmptyBin
-				? new ExceptionCodeAdapter(this, App.Current.Db.ExceptionCode.GetForLoadScanOnly(LanguageEnum.EN, order.ExceptionKey))
-				: new ExceptionCodeAdapter(this, App.Current.Db.ExceptionCode.GetForItems(LanguageEnum.EN, order.ExceptionKey));
+				? new ExceptionCodeAdapter(this, App.Current.Db.ExceptionCode.GetForLoadScanOnly(LanguageEnum.English, order.ExceptionKey))
+				: new ExceptionCodeAdapter(this, App.Current.Db.ExceptionCode.GetForItems(LanguageEnum.English, order.ExceptionKey));
 
 			var builder = new AlertDialog.Builder(this);
 			builder.SetTitle(item.Barcode);

@@ -4,7 +4,6 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
-using Android.Locations;
 using Android.OS;
 using Android.Util;
 using Android.Views;
@@ -114,12 +113,12 @@ namespace MobileScan.AndroidUI.Activities
 				// A tap toggles a candidate between merged in and not merged, and moves its items
 				// to this order's id or back to 0.
 				var selectedOrder = mergeListAdapter [args.Position];
-				if (selectedOrder.OrderMerge == OrderMergeEnum.MergedIn) {
-					selectedOrder.OrderMerge = OrderMergeEnum.None;
+				if (selectedOrder.OrderMerge == OrderMergeEnum.MergedSecondary) {
+					selectedOrder.OrderMerge = OrderMergeEnum.NotMerged;
 					selectedOrder.MergeOrderId = 0;
 					App.Current.Db.Item.UpdateMergeOrderId (selectedOrder.Id, 0);
 				} else {
-					selectedOrder.OrderMerge = OrderMergeEnum.MergedIn;
+					selectedOrder.OrderMerge = OrderMergeEnum.MergedSecondary;
 					selectedOrder.MergeOrderId = order.Id;
 					App.Current.Db.Item.UpdateMergeOrderId (selectedOrder.Id, order.Id);
 				}
@@ -129,7 +128,7 @@ namespace MobileScan.AndroidUI.Activities
 				mergeListAdapter.SetAdapterData (llor);
 				// This order is marked merged out while at least one candidate is merged in, and
 				// goes back to None when the last one is removed.
-				order.OrderMerge = llor.Any (om => om.OrderMerge == OrderMergeEnum.MergedIn) ? OrderMergeEnum.MergedOut : OrderMergeEnum.None;
+				order.OrderMerge = llor.Any (om => om.OrderMerge == OrderMergeEnum.MergedSecondary) ? OrderMergeEnum.MergedPrimary : OrderMergeEnum.NotMerged;
 				App.Current.Db.Order.Save (order);
 			};
 			dialog.Show ();
@@ -143,18 +142,18 @@ namespace MobileScan.AndroidUI.Activities
 				// All candidates are unmerged first, so after auto merge exactly the matching
 				// orders stay merged into this one.
 				foreach (var order in possibleMergeOrders) {
-					order.OrderMerge = OrderMergeEnum.None;
+					order.OrderMerge = OrderMergeEnum.NotMerged;
 					order.MergeOrderId = 0;
 					App.Current.Db.Item.UpdateMergeOrderId (order.Id, 0);
 					App.Current.Db.Order.Save (order);
 				}
 				foreach (var order in matchingOrders) {
-					order.OrderMerge = OrderMergeEnum.MergedIn;
+					order.OrderMerge = OrderMergeEnum.MergedSecondary;
 					order.MergeOrderId = this.order.Id;
 					App.Current.Db.Item.UpdateMergeOrderId (order.Id, this.order.Id);
 					App.Current.Db.Order.Save (order);
 				}
-				this.order.OrderMerge = OrderMergeEnum.MergedOut;
+				this.order.OrderMerge = OrderMergeEnum.MergedPrimary;
 				App.Current.Db.Order.Save (this.order);
 				mergeListAdapter.SetAdapterData (App.Current.Db.Order.PossibleMergeOrders (this.order).ToList ());
 			};
@@ -164,7 +163,7 @@ namespace MobileScan.AndroidUI.Activities
 		{
 			// Only an order that others are merged into is blocked here; an order merged into
 			// another can still get an exception code.
-			if (order.OrderMerge == OrderMergeEnum.MergedOut) {
+			if (order.OrderMerge == OrderMergeEnum.MergedPrimary) {
 				var builder = new AlertDialog.Builder (this);
 				builder.SetTitle ("Merged Order");
 				builder.SetMessage ("Merged orders cannot be given exception codes");
@@ -216,9 +215,9 @@ namespace MobileScan.AndroidUI.Activities
 			// would otherwise add the details a second time.
 			orderDetailScrollLayout.RemoveAllViews ();
 			switch (order.OrderClass) {
-				// Custom orders show the load layout and never list merged orders; every other
+				// Load orders show the load layout and never list merged orders; every other
 				// class lists each merged order after a separator.
-				case OrderClassEnum.Custom:
+				case OrderClassEnum.Load:
 					BuildOrderDetailLoad (order);
 					break;
 				default:
@@ -259,11 +258,11 @@ namespace MobileScan.AndroidUI.Activities
 			AddTextview (orderDetailScrollLayout, ord.Address);
 			AddTextview (orderDetailScrollLayout, ord.Address2);
 			AddTextview (orderDetailScrollLayout, ord.CityStZip);
-			if (ord.OrderType == OrderTypeEnum.Courier) {
+			if (ord.OrderType == OrderTypeEnum.HotShot) {
 				AddTextview (orderDetailScrollLayout, Utility.GetFromToNameFromOrder (ord), false, false, true);
 			}
 			// Orders merged into another one do not show the arrival scan note.
-			if (ord.ArrivalScanRequired && ord.OrderMerge != OrderMergeEnum.MergedIn) {
+			if (ord.ArrivalScanRequired && ord.OrderMerge != OrderMergeEnum.MergedSecondary) {
 				AddTextview (orderDetailScrollLayout, "blankline");
 				AddTextview (orderDetailScrollLayout, "Arrival Scan Expected", true, true);
 				AddTextview (orderDetailScrollLayout, "blankline");
@@ -280,7 +279,7 @@ namespace MobileScan.AndroidUI.Activities
 			AddTextview (orderDetailScrollLayout, ord.Reference2);
 			AddTextview (orderDetailScrollLayout, "Station: " + ord.Station);
 			AddTextview (orderDetailScrollLayout, "blankline");
-			if (ord.OrderType == OrderTypeEnum.Courier) {
+			if (ord.OrderType == OrderTypeEnum.HotShot) {
 				AddTextview (orderDetailScrollLayout, ord.Note, true);
 			}
 		}
@@ -351,7 +350,7 @@ namespace MobileScan.AndroidUI.Activities
 				order.ReadyToSend = true;
 				order.SignatureTime = Utility.CurrentDateTime ();
 				App.Current.Db.Order.Save (order);
-				if (order.OrderType == OrderTypeEnum.Courier) {
+				if (order.OrderType == OrderTypeEnum.HotShot) {
 					// For a courier order, the linked order with the same server id and the other
 					// class (pickup versus delivery) is marked ready too; it is skipped if not
 					// found.

@@ -17,7 +17,6 @@ using MobileScan.Json.Results;
 using MobileScan.Shared.Helpers;
 using MobileScan.Shared.Model;
 using MobileScan.Shared.Repository;
-using ScanditSDK;
 using MenuInflater = Android.Views.MenuInflater;
 
 #endregion
@@ -51,7 +50,7 @@ namespace MobileScan.AndroidUI.Activities {
             fragments = new Android.App.Fragment[]
                             {new RoutedOrderListFragment(), new HotShotOrderListFragment()};
 
-            // This halves the hotshot list count, while ResetTabs counts only OnDemand orders. The
+            // This halves the hotshot list count, while ResetTabs counts only Pickup orders. The
             // label can change once OnStart runs ResetTabs.
             var countHotShot = App.Current.Db.Order.HotShotOrderList().Count()/2;
             var countRouted = App.Current.Db.Order.RoutedOrderList().Count();
@@ -96,7 +95,7 @@ namespace MobileScan.AndroidUI.Activities {
                 builder.SetTitle("Arrival Scan Accepted");
                 builder.SetPositiveButton("Ok", (o, dialogArgs) => { });
                 builder.Show();
-                // The scan goes onto the first LoadScan routed order if there is one. Otherwise it
+                // The scan goes onto the first Load routed order if there is one. Otherwise it
                 // is kept in preferences so UpdateArrivalScanInfo can apply it after the next
                 // download.
                 if (!SaveArrivalScanToLoadScanOrder(eventArgs.Barcode, scanTime)) {
@@ -413,9 +412,9 @@ namespace MobileScan.AndroidUI.Activities {
         }
 
         void ResetTabs() {
-            // The hotshot tab counts only OnDemand orders, so other order classes in the hotshot
+            // The hotshot tab counts only Pickup orders, so other order classes in the hotshot
             // list are left out of the label.
-            var countHotShot = App.Current.Db.Order.HotShotOrderList().Count(o => o.OrderClass == OrderClassEnum.OnDemand);
+            var countHotShot = App.Current.Db.Order.HotShotOrderList().Count(o => o.OrderClass == OrderClassEnum.Pickup);
             var countRouted = App.Current.Db.Order.RoutedOrderList().Count();
             // The selected tab is captured before the labels are rewritten, so it can be
             // reselected below when both lists have orders.
@@ -438,20 +437,20 @@ namespace MobileScan.AndroidUI.Activities {
         string GetLoginResultMessage(LoginResultEnum result) {
             var message = string.Empty;
             switch (result) {
-                case LoginResultEnum.InvalidDriver:
+                case LoginResultEnum.InActive:
                     message = "Driver is no longer active.";
                     break;
                 case LoginResultEnum.InvalidPassword:
                     message = "Password is invalid. Sign out and back in with new password.";
                     break;
-                case LoginResultEnum.NoNetwork:
-                case LoginResultEnum.UnableToConnect:
+                case LoginResultEnum.NoNetworkConnection:
+                case LoginResultEnum.SiteIsUnreachable:
                     message = "No network connection.  Unable to communicate with Express server.";
                     break;
                 case LoginResultEnum.Success:
                     message = "Login Successful";
                     break;
-                case LoginResultEnum.SystemError:
+                case LoginResultEnum.SystemFail:
                     message = "The Express server failed during authentication.  An admin has been notificed";
                     break;
             }
@@ -462,21 +461,21 @@ namespace MobileScan.AndroidUI.Activities {
             var message = "Download was not successful";
             var orderTypeString = orderType == OrderTypeEnum.HotShot ? "hotshot" : "routed";
             switch (downloadResult) {
-                case DownloadResultEnum.DriverNotAssignedToAnyOrders:
+                case DownloadResultEnum.DriverNotAssigned:
                     message = string.Format("Driver not assigned to any {0} orders.", orderTypeString);
                     break;
-                case DownloadResultEnum.DriverNotAssignedToBackEnd:
+                case DownloadResultEnum.DriverNotAuthorized:
                     message = string.Format("Driver is not activated for {0} orders",
                                             orderTypeString);
                     break;
-                case DownloadResultEnum.InvalidDriver:
+                case DownloadResultEnum.InvalidPassword:
                     message = "Invalid password";
                     break;
-                case DownloadResultEnum.NoNetwork:
+                case DownloadResultEnum.NotImported:
                     message = string.Format("Orders are not available for {0}",
                                             orderTypeString);
                     break;
-                case DownloadResultEnum.NoOrdersFound:
+                case DownloadResultEnum.Notfound:
                     message = string.Format("No {0} orders were found", orderTypeString);
                     break;
                 case DownloadResultEnum.Success:
@@ -499,7 +498,7 @@ namespace MobileScan.AndroidUI.Activities {
 
         bool SaveArrivalScanToLoadScanOrder(string barcode, DateTime scanTime) {
             var routedOrderList = App.Current.Db.Order.RoutedOrderList();
-            var order = routedOrderList.FirstOrDefault(o => o.OrderClass == OrderClassEnum.LoadScan);
+            var order = routedOrderList.FirstOrDefault(o => o.OrderClass == OrderClassEnum.Load);
             if (order == null)
                 return false;
 
@@ -510,8 +509,8 @@ namespace MobileScan.AndroidUI.Activities {
         }
 
         /// <summary>
-        /// Applies an arrival scan that came in before any LoadScan order existed. This runs after
-        /// orders are saved, so a newly downloaded LoadScan order can take the pending scan.
+        /// Applies an arrival scan that came in before any Load order existed. This runs after
+        /// orders are saved, so a newly downloaded Load order can take the pending scan.
         /// </summary>
         void UpdateArrivalScanInfo() {
             var preferences = App.Current.GetSharedPreferences("ExpressMobileArrivalScan",
@@ -536,7 +535,7 @@ namespace MobileScan.AndroidUI.Activities {
                 return;
             }
                 
-            // The pending scan is cleared only once it lands on a LoadScan order. Otherwise it
+            // The pending scan is cleared only once it lands on a Load order. Otherwise it
             // stays for the next download, until it passes the two-hour limit.
             if (SaveArrivalScanToLoadScanOrder(barcode, scanTime))
                 SaveArrivalScanPreferences(string.Empty, Utility.CurrentDateTime());

@@ -203,7 +203,7 @@ namespace MobileScan.AndroidUI.Activities
             order.ReadyToSend = true;
             App.Current.Db.Order.Save(order);
             //if it was a merged order let's mark all the orders that got merged into this one
-            if (order.OrderMerge == Json.Enum.OrderMergeEnum.Yes) {
+            if (order.OrderMerge == Json.Enum.OrderMergeEnum.MergedPrimary) {
                 App.Current.Db.Order.SaveMergedOrdersFromOrder(order);
             }
             //if it's a cell return that was attached to a cell let's get the original cell order and mark it ready 
@@ -274,7 +274,7 @@ namespace MobileScan.AndroidUI.Activities
 
             if (returnItem != null)
             {
-                returnItem.Scanned = Json.Enum.ItemScannedEnum.Scanned;
+                returnItem.Scanned = Json.Enum.ItemScannedEnum.Yes;
                 returnItem.ScannedDateTime = Utility.CurrentDateTime();
                 returnItem.ActualPieces = 1;
                 SaveReturnItem(returnItem, false);
@@ -308,7 +308,7 @@ namespace MobileScan.AndroidUI.Activities
                 ExceptionCode = string.Empty,
                 Expected = false,
                 OrderId = order.Id,
-                Scanned = Json.Enum.ItemScannedEnum.Scanned,
+                Scanned = Json.Enum.ItemScannedEnum.Yes,
                 ScannedDateTime = Utility.CurrentDateTime(),
                 ActualPieces = 1,
                 ExpectedPieces = 0
@@ -356,7 +356,7 @@ namespace MobileScan.AndroidUI.Activities
             alert.SetMessage("Mark this item as not scanned?");
             alert.SetNegativeButton("Cancel", (o, args) => { });
             alert.SetPositiveButton("Ok", (o, args) => {
-                returnItem.Scanned = Json.Enum.ItemScannedEnum.NotScanned;
+                returnItem.Scanned = Json.Enum.ItemScannedEnum.No;
                 returnItem.ActualPieces = 0;
                 SaveReturnItem(returnItem, false);
             });
@@ -373,11 +373,11 @@ namespace MobileScan.AndroidUI.Activities
             alert.SetMessage(string.Format("Remove exception\n\"{0}\"?", exceptionText));
             alert.SetNegativeButton("Cancel", (o, args) => { });
             alert.SetPositiveButton("Ok", (o, args) => {
-                // Clearing the exception returns the item to NotScanned with zero pieces, so it
+                // Clearing the exception returns the item to No with zero pieces, so it
                 // can be scanned again or given an exception again.
                 returnItem.ExceptionCode = string.Empty;
                 returnItem.ActualPieces = 0;
-                returnItem.Scanned = Json.Enum.ItemScannedEnum.NotScanned;
+                returnItem.Scanned = Json.Enum.ItemScannedEnum.No;
                 SaveReturnItem(returnItem, false);
             });
             alert.Show();
@@ -405,7 +405,7 @@ namespace MobileScan.AndroidUI.Activities
 
         /// <summary>
         /// Unexpected rows can only be removed. Expected rows move by their state: Manual goes back
-        /// to NotScanned, Exception has its code removed, and NotScanned offers an exception or a
+        /// to No, Exception has its code removed, and No offers an exception or a
         /// manual scan. Scanned rows do nothing.
         /// </summary>
         private void ListReturnItemSelected(object sender, AdapterView.ItemClickEventArgs args)
@@ -426,7 +426,7 @@ namespace MobileScan.AndroidUI.Activities
             {
                 RemoveException(returnItem);
             }
-            else if (returnItem.Scanned == Json.Enum.ItemScannedEnum.NotScanned && expected)
+            else if (returnItem.Scanned == Json.Enum.ItemScannedEnum.No && expected)
             {
                 DisplayBarcodeScanOptions(returnItem);
             }

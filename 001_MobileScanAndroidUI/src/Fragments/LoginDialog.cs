@@ -5,7 +5,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using MobileScan.AndroidUI.Activities;
-using MobileScan.AndroidUI.Helpers;
 using MobileScan.Json.Enum;
 using MobileScan.Shared.Helpers;
 
@@ -123,23 +122,23 @@ namespace MobileScan.AndroidUI.Fragments {
         private static string LoginError(LoginResultEnum loginResult) {
             var errorMessage = "Login was unsuccessful";
             switch (loginResult) {
-                case LoginResultEnum.InactiveDriver:
+                case LoginResultEnum.InActive:
                     errorMessage = "Driver is not activated";
                     break;
-                case LoginResultEnum.InvalidCredentials:
+                case LoginResultEnum.InvalidPassword:
                     errorMessage = "Driver number and password combination is not valid";
                     break;
-                case LoginResultEnum.DriverNotFound:
+                case LoginResultEnum.NotFound:
                     errorMessage = "Driver number was not found";
                     break;
-                case LoginResultEnum.Error:
+                case LoginResultEnum.SystemFail:
                     errorMessage = "There was a system error. An admin has been notified";
                     break;
                 case LoginResultEnum.Success:
                     errorMessage = "Successful login!";
                     break;
-                case LoginResultEnum.NetworkConnectionFailure:
-                case LoginResultEnum.TimedOutError:
+                case LoginResultEnum.NoNetworkConnection:
+                case LoginResultEnum.SiteIsUnreachable:
                     errorMessage = "Network connection is unavailable";
                     break;
             }

@@ -5,6 +5,6 @@ namespace MobileScan.Json.Enum
         /// <summary>
         /// HotShot orders are the ones requested through HotShotOrderIds.
         /// </summary>
-        Routed = 0, HotShot = 1
+        Routed = 0, HotShot = 1, CELL_RET = 2
     }
 }

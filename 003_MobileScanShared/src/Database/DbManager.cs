@@ -2,7 +2,7 @@ using System;
 using MobileScan.Json.Enum;
 using MobileScan.Shared.Model;
 using MobileScan.Shared.Repository;
-using SQLite.Net;
+using SQLite;
 
 namespace MobileScan.Shared.Database
 {
@@ -71,7 +71,7 @@ namespace MobileScan.Shared.Database
             Order ord = new Order()
             {
                 TmsOrderId = "3059909",
-                OrderType = OrderTypeEnum.Dispatch,
+                OrderType = OrderTypeEnum.Routed,
                 OrderClass = OrderClassEnum.Delivery,
                 ServerPkid = "3059909",
                 Name = "Route GRP004A - Load Scan",
@@ -111,7 +111,7 @@ namespace MobileScan.Shared.Database
             ord = new Order()
             {
                 TmsOrderId = "3060925",
-                OrderType = OrderTypeEnum.Dispatch,
+                OrderType = OrderTypeEnum.Routed,
                 OrderClass = OrderClassEnum.ReVerify,
                 ServerPkid = "3060925",
                 Name = "Mesa Wellness Residence",
@@ -145,7 +145,7 @@ namespace MobileScan.Shared.Database
             ord = new Order()
             {
                 TmsOrderId = "3060999",
-                OrderType = OrderTypeEnum.Dispatch,
+                OrderType = OrderTypeEnum.Routed,
                 OrderClass = OrderClassEnum.ReVerify,
                 ServerPkid = "3060999",
                 Name = "Oakridge Residence",
@@ -178,7 +178,7 @@ namespace MobileScan.Shared.Database
             ord = new Order()
             {
                 TmsOrderId = "3061000",
-                OrderType = OrderTypeEnum.Dispatch,
+                OrderType = OrderTypeEnum.Routed,
                 OrderClass = OrderClassEnum.ReVerify,
                 ServerPkid = "3061000",
                 Name = "Cedar Hollow Senior Residence",
@@ -217,7 +217,7 @@ namespace MobileScan.Shared.Database
             ord = new Order()
             {
                 TmsOrderId = "3061001",
-                OrderType = OrderTypeEnum.Dispatch,
+                OrderType = OrderTypeEnum.Routed,
                 OrderClass = OrderClassEnum.ReVerify,
                 ServerPkid = "3061001",
                 Name = "Lakeside Senior Living",
@@ -247,11 +247,11 @@ namespace MobileScan.Shared.Database
 
             LoadTestItem(ord.Id, "M412477T07488156734");
 
-            // Stat pickup order with no route. Its RouteId is empty instead of a route code.
+            // Hot shot pickup order with no route. Its RouteId is empty instead of a route code.
             ord = new Order()
             {
                 TmsOrderId = "1002497",
-                OrderType = OrderTypeEnum.Stat,
+                OrderType = OrderTypeEnum.HotShot,
                 OrderClass = OrderClassEnum.Pickup,
                 ServerPkid = "1002497",
                 Name = "Northwind Drug Supply Inc/Grand Prairie Stat",
@@ -285,7 +285,7 @@ namespace MobileScan.Shared.Database
             ord = new Order()
             {
                 TmsOrderId = "1002497",
-                OrderType = OrderTypeEnum.Stat,
+                OrderType = OrderTypeEnum.HotShot,
                 OrderClass = OrderClassEnum.ReVerify,
                 ServerPkid = "1002497",
                 Name = "Contoso Labs LLC",
@@ -317,7 +317,7 @@ namespace MobileScan.Shared.Database
             ord = new Order()
             {
                 TmsOrderId = "1002561",
-                OrderType = OrderTypeEnum.Stat,
+                OrderType = OrderTypeEnum.HotShot,
                 OrderClass = OrderClassEnum.Pickup,
                 ServerPkid = "1002561",
                 Name = "Riverbend Drugstore",
@@ -348,7 +348,7 @@ namespace MobileScan.Shared.Database
             ord = new Order()
             {
                 TmsOrderId = "1002561",
-                OrderType = OrderTypeEnum.Stat,
+                OrderType = OrderTypeEnum.HotShot,
                 OrderClass = OrderClassEnum.ReVerify,
                 ServerPkid = "1002561",
                 Name = "Brookfield Retirement Campus",
@@ -378,7 +378,7 @@ namespace MobileScan.Shared.Database
         }
 
         /// <summary>
-        /// Each sample item is expected, expects one piece with none counted, and starts as NotYet
+        /// Each sample item is expected, expects one piece with none counted, and starts as No
         /// with ScannedDateTime set to DateTime.MaxValue.
         /// </summary>
         private void LoadTestItem(int ordId, string barcode)
@@ -390,7 +390,7 @@ namespace MobileScan.Shared.Database
                 Expected = true,
                 Barcode = barcode,
                 ExceptionCode = "",
-                Scanned = ItemScannedEnum.NotYet,
+                Scanned = ItemScannedEnum.No,
                 ActualPieces = 0,
                 ExpectedPieces = 1,
                 ScannedDateTime = DateTime.MaxValue

@@ -2,8 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MobileScan.Shared.Interfaces;
 using MobileScan.Shared.Model;
-using MobileScan.Shared.MVVM;
-using SQLite.Net;
+using SQLite;
 
 namespace MobileScan.Shared.Database
 {

@@ -3,8 +3,9 @@
  * GetOrders must run first, because it keeps the response in a field that RoutedResult,
  * OnDemandResult and SaveToDatabase all read. SaveToDatabase stamps every saved order, item and
  * exception code with one shared UTC time. It then uses that same time to find and delete the
- * orders this run did not write, together with their items and return items. Finally, hot shot
- * pickup and service orders that share a server id are given each other's names.
+ * orders this run did not write, together with their items and return items, keeping those
+ * ready to send. Finally, hot shot pickup and delivery orders that share a server id are given
+ * each other's names.
  */
 using System;
 using System.Collections.Generic;
@@ -80,8 +81,9 @@ namespace MobileScan.Shared.Helpers
                 if (orderId > 0)
                     SaveItems(db, result.ItemList, orderId, utcTimeNow);
             }
-            //any order not updated by this download should be removed, these must be old orders
-            IEnumerable<Order> not_updated_list = db.Order.GetNotUpdated(utcTimeNow);
+            //any order not updated by this download should be removed, these must be old orders;
+            //orders ready to send were left alone above and keep their unsent scans
+            IEnumerable<Order> not_updated_list = db.Order.GetNotUpdated(utcTimeNow).Where(o => !o.ReadyToSend);
             // Items and return items are deleted before their order, so no rows are left pointing
             // at a removed order id.
             foreach (Order order in not_updated_list)
@@ -114,9 +116,9 @@ namespace MobileScan.Shared.Helpers
                 {
                     // A pickup and its service order share ServerPkid and differ by OrderClass.
                     // For example, pickup "A" and service "B" with ServerPkid 7 end with the
-                    // pickup's FromToName set to "B" and the service's set to "A". If no service
+                    // pickup's FromToName set to "B" and the delivery's set to "A". If no delivery
                     // order matches, the pickup stays blank.
-                    Order sve = hotShotList.Find(o => (o.ServerPkid == order.ServerPkid && o.OrderClass == OrderClassEnum.Service));
+                    Order sve = hotShotList.Find(o => (o.ServerPkid == order.ServerPkid && o.OrderClass == OrderClassEnum.Delivery));
                     if (sve != null)
                     {
                         order.FromToName = sve.Name;

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using MobileScan.Json.Database;
 using MobileScan.Json.Enum;
 using MobileScan.Json.Requests;
 using MobileScan.Shared.Database;

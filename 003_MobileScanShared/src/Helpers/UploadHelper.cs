@@ -32,8 +32,8 @@ namespace MobileScan.Shared.Helpers
             // Materialised once so the same set of orders is both uploaded and deleted, even if
             // more orders become ready while the request is in flight.
             var localOrders = db.Order.ReadyToSendList().ToList();
-            // With nothing ready, no request is made and NoData is returned instead of Success.
-            if (!localOrders.Any()) return Json.Enum.UploadResultEnum.NoData;
+            // With nothing ready, no request is made and NoDataSent is returned instead of Success.
+            if (!localOrders.Any()) return Json.Enum.UploadResultEnum.NoDataSent;
 
             var itemList = new List<Item>();
             var returnItemList = new List<ReturnItem>();
@@ -78,7 +78,7 @@ namespace MobileScan.Shared.Helpers
         public static async Task<Json.Enum.UploadResultEnum> UploadGps(DbManager db, string deviceId, Json.Enum.BackendSystemEnum backendSystem)
         {
             var gpsData = db.Gps.List().ToList();
-            if (!gpsData.Any()) return Json.Enum.UploadResultEnum.NoData;
+            if (!gpsData.Any()) return Json.Enum.UploadResultEnum.NoDataSent;
 
             var uploadData = new GpsPointsUpload
             {

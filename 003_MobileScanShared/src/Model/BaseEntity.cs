@@ -1,5 +1,5 @@
 using MobileScan.Shared.Interfaces;
-using SQLite.Net.Attributes;
+using SQLite;
 
 namespace MobileScan.Shared.Model
 {

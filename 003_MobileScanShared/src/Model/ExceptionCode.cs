@@ -1,5 +1,5 @@
 using MobileScan.Json.Enum;
-using SQLite.Net.Attributes;
+using SQLite;
 
 namespace MobileScan.Shared.Model
 {
@@ -16,7 +16,7 @@ namespace MobileScan.Shared.Model
         public string Description { get; set; }
 
         /// <summary>
-        /// The OrderAndItem type shows up in both the order list and the item list.
+        /// The BothParcelAndOrders type shows up in both the order list and the item list.
         /// </summary>
         public ExceptionCodeTypeEnum Type { get; set; }
 

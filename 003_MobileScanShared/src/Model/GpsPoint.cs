@@ -1,5 +1,5 @@
 using MobileScan.Json.Enum;
-using SQLite.Net.Attributes;
+using SQLite;
 
 namespace MobileScan.Shared.Model
 {

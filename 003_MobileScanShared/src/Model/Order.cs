@@ -1,5 +1,5 @@
 using MobileScan.Json.Enum;
-using SQLite.Net.Attributes;
+using SQLite;
 
 namespace MobileScan.Shared.Model
 {
@@ -11,7 +11,7 @@ namespace MobileScan.Shared.Model
             // is set.
             ExceptionCode = string.Empty;
             // New orders start out not merged.
-            OrderMerge = OrderMergeEnum.NotActive;
+            OrderMerge = OrderMergeEnum.NotMerged;
         }
 
         /// <summary>

@@ -37,34 +37,34 @@ namespace MobileScan.Shared.Repository
         }
 
         /// <summary>
-        /// Codes of type Order or OrderAndItem for the given language and profile.
+        /// Codes of type Orders or BothParcelAndOrders for the given language and profile.
         /// </summary>
         public IEnumerable<Model.ExceptionCode> GetForOrders(LanguageEnum language, string profileKey)
         {
             // Rows whose ProfileKey is null never match, because "= ?" is never true against NULL
             // in SQLite.
             return Db.GetQuery<Model.ExceptionCode>("select * from ExceptionCode where (Type=? or Type =?) and Language=? and ProfileKey = ?",
-                ExceptionCodeTypeEnum.Order,
-                ExceptionCodeTypeEnum.OrderAndItem,
+                ExceptionCodeTypeEnum.Orders,
+                ExceptionCodeTypeEnum.BothParcelAndOrders,
                 language,
                 profileKey);
         }
 
         /// <summary>
-        /// Codes of type Item or OrderAndItem, so the shared codes are listed for both orders and
+        /// Codes of type Parcel or BothParcelAndOrders, so the shared codes are listed for both orders and
         /// items.
         /// </summary>
         public IEnumerable<Model.ExceptionCode> GetForItems(LanguageEnum language, string profileKey)
         {
             return Db.GetQuery<Model.ExceptionCode>("select * from ExceptionCode where (Type=? or Type =?) and Language =? and ProfileKey=?",
-                ExceptionCodeTypeEnum.Item,
-                ExceptionCodeTypeEnum.OrderAndItem,
+                ExceptionCodeTypeEnum.Parcel,
+                ExceptionCodeTypeEnum.BothParcelAndOrders,
                 language,
                 profileKey);
         }
 
         /// <summary>
-        /// Only LoadScanOnly codes; OrderAndItem codes are not included here.
+        /// Only LoadScanOnly codes; BothParcelAndOrders codes are not included here.
         /// </summary>
         public IEnumerable<Model.ExceptionCode> GetForLoadScanOnly(LanguageEnum language, string profileKey)
         {

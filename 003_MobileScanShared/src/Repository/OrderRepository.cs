@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SQLite.Net;
+using SQLite;
 using MobileScan.Json.Enum;
 using MobileScan.Shared.Model;
 using MobileScan.Shared.Database;
@@ -55,9 +55,9 @@ namespace MobileScan.Shared.Repository
 
         public IEnumerable<Order> RoutedOrderList()
         {
-            // Excludes orders already merged into another as ReadyToSendAndMerge; those are shown
+            // Excludes orders already merged into another as MergedSecondary; those are shown
             // through their merge target.
-            return Db.GetQuery<Order>("select * from [Order] where OrderType=? and ReadyToSend = ? and OrderMerge <> ?", OrderTypeEnum.Routed, false, OrderMergeEnum.ReadyToSendAndMerge);
+            return Db.GetQuery<Order>("select * from [Order] where OrderType=? and ReadyToSend = ? and OrderMerge <> ?", OrderTypeEnum.Routed, false, OrderMergeEnum.MergedSecondary);
         }
 
         public IEnumerable<Order> PossibleItemScanAddToOrders(Order order)
@@ -83,7 +83,7 @@ namespace MobileScan.Shared.Repository
         {
             // Candidates are other unsent, not-yet-merged orders plus orders already merged into
             // this one, all on the same route, class and type.
-            return Db.GetQuery<Order>("select * from [Order] where ((Id <> ? and OrderMerge = ?) or (MergeOrderId=?))and (RouteId = ?) and (OrderClass = ?) and (OrderType = ?) and (ReadyToSend = ?)", order.Id, OrderMergeEnum.NotReadyToSendAndMerge, order.Id, order.RouteId, order.OrderClass, order.OrderType, false);
+            return Db.GetQuery<Order>("select * from [Order] where ((Id <> ? and OrderMerge = ?) or (MergeOrderId=?))and (RouteId = ?) and (OrderClass = ?) and (OrderType = ?) and (ReadyToSend = ?)", order.Id, OrderMergeEnum.NotMerged, order.Id, order.RouteId, order.OrderClass, order.OrderType, false);
         }
 
         IEnumerable<Order> RoutedOrderListWithMerged()
@@ -93,7 +93,7 @@ namespace MobileScan.Shared.Repository
 
         public IEnumerable<Order> HotShotOrderList()
         {
-            return Db.GetQuery<Order>("select * from [Order] where OrderType=? and ReadyToSend = ? and OrderMerge <> ?", OrderTypeEnum.HotShot, false, OrderMergeEnum.ReadyToSendAndMerge);
+            return Db.GetQuery<Order>("select * from [Order] where OrderType=? and ReadyToSend = ? and OrderMerge <> ?", OrderTypeEnum.HotShot, false, OrderMergeEnum.MergedSecondary);
         }
 
 		public IEnumerable<Order> ReadyToSendList()
@@ -103,7 +103,7 @@ namespace MobileScan.Shared.Repository
 
         public IEnumerable<Order> MergeList(int orderId)
         {
-            return Db.GetQuery<Order>("select * from [Order] where OrderMerge=? and MergeOrderId = ? and ReadyToSend <> ? ", OrderMergeEnum.ReadyToSendAndMerge, orderId, true);
+            return Db.GetQuery<Order>("select * from [Order] where OrderMerge=? and MergeOrderId = ? and ReadyToSend <> ? ", OrderMergeEnum.MergedSecondary, orderId, true);
         }
 
 		public IEnumerable<Order> GetNotReadyToSend()

@@ -11,7 +11,7 @@ using RestSharp.Portable.HttpClient;
 namespace MobileScan.Shared.WebServices
 {
     /// <summary>
-    /// Every call builds its own RestClient against the fixed base address and posts its request
+    /// Every call builds its own RestClient against the configured base address and posts its request
     /// object as the body; failures come back as error values instead of exceptions.
     /// </summary>
     public static class RequestService
@@ -19,9 +19,9 @@ namespace MobileScan.Shared.WebServices
         #region Member
         /// <summary>
         /// Endpoint paths such as "download/login" are appended to this base, so it must keep its
-        /// trailing slash.
+        /// trailing slash. Read once from the MOBILESCAN_API setting, else the production address.
         /// </summary>
-        private const string RestServiceBaseAddress = "https://203.0.113.10/api/";
+        private static readonly string RestServiceBaseAddress = Environment.GetEnvironmentVariable("MOBILESCAN_API") ?? "https://203.0.113.10/api/";
         #endregion 
 
         #region Methods
@@ -123,12 +123,12 @@ namespace MobileScan.Shared.WebServices
 
                 IRestResponse<UploadResultEnum> response = await restClient.Execute<UploadResultEnum>(request);
 
-                // A missing body yields the enum's default value, not GeneralError.
+                // A missing body yields the enum's default value, not Fail.
                 return response.Data;
             }
             catch (Exception)
             {
-                return UploadResultEnum.GeneralError;
+                return UploadResultEnum.Fail;
             }
         }
 
@@ -152,7 +152,7 @@ namespace MobileScan.Shared.WebServices
             }
             catch (Exception)
             {
-                return UploadResultEnum.GeneralError;
+                return UploadResultEnum.Fail;
             }
         }
         #endregion //Methods

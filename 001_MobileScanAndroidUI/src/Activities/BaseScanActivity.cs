@@ -29,7 +29,8 @@ namespace MobileScan.AndroidUI.Activities
     {
         public static string ScanditAppKey = "YOUR_SCANDIT_APP_KEY";
         /// <summary>
-        /// Set to the most recently created activity in OnCreate and never cleared in this class.
+        /// Set to the most recently created or restarted activity in OnCreate and OnStart, so
+        /// broadcasts reach the screen on top; never cleared in this class.
         /// </summary>
         public static BaseScanActivity Instance;
         /// <summary>
@@ -130,6 +131,7 @@ namespace MobileScan.AndroidUI.Activities
         protected override void OnStart()
         {
             base.OnStart();
+            Instance = this;
 
             if (isMotorola)
             {

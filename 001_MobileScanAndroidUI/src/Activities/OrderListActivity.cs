@@ -10,6 +10,7 @@ using Android.OS;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
+using MobileScan.AndroidUI.Adapters;
 using MobileScan.AndroidUI.Fragments;
 using MobileScan.AndroidUI.Utils;
 using MobileScan.Json.Enum;

@@ -59,10 +59,10 @@ namespace MobileScan.AndroidUI.Fragments
             totalItemsToAdd = view.FindViewById<TextView>(Resource.Id.ItemAddManual_Total);
 
             ListView itemListView = view.FindViewById<ListView>(Resource.Id.ItemAddManual_ListView);
-            // The fragment must be given Arguments with an "Item" entry before it is shown; with
+            // The fragment must be given Arguments with an "item" entry before it is shown; with
             // no bundle this line throws. The value goes to the adapter along with the fixed
             // names.
-            string itemToAdd = Arguments.GetString("Item");
+            string itemToAdd = Arguments.GetString("item");
 
             List<string> itemNames = new List<string>()
             {

@@ -1,0 +1,7 @@
+namespace MobileScan.AndroidUI.Enums
+{
+    public enum DialogButtonEnum
+    {
+        Positive, Negative
+    }
+}

@@ -1,0 +1,7 @@
+namespace MobileScan.AndroidUI.Enums
+{
+    public enum ScreenTypeEnum
+    {
+        Arrival, Scanning, Signature, Returns
+    }
+}

@@ -38,8 +38,9 @@ namespace MobileScan.Device
             return Do(() =>
             {
                 Scandit.Camera.Reset();
-                // The app's personal folder is the device's data folder.
+                // The app's personal folder (Documents under HOME here) is in the device's data folder.
                 var home = Environment.GetEnvironmentVariable("HOME");
+                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dataFolder, "Documents"));
                 Environment.SetEnvironmentVariable("HOME", dataFolder);
                 try
                 {

@@ -517,9 +517,9 @@ namespace MobileScan.AndroidUI.Activities {
             var preferences = App.Current.GetSharedPreferences("ExpressMobileArrivalScan",
                 FileCreationMode.Private);
             var timeString = preferences.GetString("ScanTime", string.Empty);
-            // An empty ScanTime means no arrival scan is pending, because saved scans are cleared
-            // by writing an empty barcode with the current time, not by removing the key.
-            if (timeString == string.Empty)
+            // An empty ScanTime or Barcode means no arrival scan is pending, because saved scans
+            // are cleared by writing an empty barcode with the current time, not by removing the key.
+            if (timeString == string.Empty || preferences.GetString("Barcode", string.Empty) == string.Empty)
                 return;
 
             // ScanTime was written with the "G" format under the current culture. If the culture

@@ -10,17 +10,17 @@ using MobileScan.Shared.Model;
 namespace MobileScan.AndroidUI.Adapters
 {
     /// <summary>
-    /// The order rows of the order list tabs: name, address and, for hot shots, where the order
-    /// comes from or goes to.
+    /// The order rows of the order list tabs (and the order pickers built on it): name, address and,
+    /// for hot shots, where the order comes from or goes to.
     /// </summary>
     public class OrderListRoutedAdapter : BaseAdapter<Order>
     {
         List<Order> orders = new List<Order>();
-        readonly Activity context;
+        protected readonly Activity Context;
 
         public OrderListRoutedAdapter(Activity activity)
         {
-            context = activity;
+            Context = activity;
         }
 
         public override Order this[int position]
@@ -46,7 +46,7 @@ namespace MobileScan.AndroidUI.Adapters
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             var order = orders[position];
-            var view = convertView ?? context.LayoutInflater.Inflate(Resource.Layout.OrderListRow, null);
+            var view = convertView ?? Context.LayoutInflater.Inflate(Resource.Layout.OrderListRow, null);
             view.FindViewById<TextView>(Resource.Id.orderRowName).Text = Utility.GetOrderName(order);
             view.FindViewById<TextView>(Resource.Id.orderRowAddress).Text = order.AddressCitySt;
             view.FindViewById<TextView>(Resource.Id.orderRowFromTo).Text = order.OrderType == OrderTypeEnum.HotShot ? Utility.GetFromToNameFromOrder(order) : string.Empty;

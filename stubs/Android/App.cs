@@ -47,7 +47,6 @@ namespace Android.App
         public Intent Intent { get; private set; }
         public string Title { get; set; }
         public Window Window { get; }
-        public bool IsFinishing { get; private set; }
         public virtual ActionBar ActionBar => actionBar ?? (actionBar = new ActionBar(this));
         public FragmentManager FragmentManager => new FragmentManager(this);
         public MenuInflater MenuInflater { get; } = new MenuInflater();
@@ -75,7 +74,6 @@ namespace Android.App
         protected virtual void OnResume() { }
         protected virtual void OnPause() { }
         protected virtual void OnStop() { }
-        protected virtual void OnDestroy() { }
         protected virtual void OnSaveInstanceState(Bundle outState) { }
         public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
         public virtual bool OnPrepareOptionsMenu(IMenu menu) => true;
@@ -85,7 +83,6 @@ namespace Android.App
 
         public void Finish()
         {
-            IsFinishing = true;
             Platform.MainLooper.Post(_ => Platform.Finish(this), null);
         }
 
@@ -130,7 +127,6 @@ namespace Android.App
         {
             Stop();
             Dialogs.Clear();
-            OnDestroy();
         }
     }
 
@@ -166,10 +162,9 @@ namespace Android.App
             internal Tab(ActionBar bar) { this.bar = bar; }
             public int Position { get; internal set; }
             public string Text { get; private set; }
-            public int Icon { get; private set; }
             public event EventHandler<TabEventArgs> TabSelected;
             public Tab SetText(string text) { Text = text; return this; }
-            public Tab SetIcon(int resId) { Icon = resId; return this; }
+            public Tab SetIcon(int resId) => this;
             public void Select() => bar.Select(this);
             internal void Selected(FragmentTransaction ft) => TabSelected?.Invoke(this, new TabEventArgs(ft));
         }
@@ -192,7 +187,6 @@ namespace Android.App
         public Context Context { get; }
         public Window Window { get; }
         public bool Cancelable { get; set; } = true;
-        public bool IsShowing { get; private set; }
         internal DialogFragment Fragment;
         public View ContentView => Window.Content.ChildCount > 0 ? Window.Content.GetChildAt(0) : null;
         private Activity Owner => Context as Activity ?? Platform.TopActivity;
@@ -208,13 +202,11 @@ namespace Android.App
         public void Show()
         {
             if (!Owner.Dialogs.Contains(this)) Owner.Dialogs.Add(this);
-            IsShowing = true;
         }
 
         public void Dismiss()
         {
             Owner.Dialogs.Remove(this);
-            IsShowing = false;
         }
 
         /// <summary>The back key: a cancelable dialog closes as its fragment would.</summary>
@@ -336,7 +328,6 @@ namespace Android.App
     {
         public Activity Activity { get; private set; }
         public Bundle Arguments { get; set; }
-        public View View { get; private set; }
 
         public virtual void OnAttach(Activity activity) { Activity = activity; }
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
@@ -347,7 +338,7 @@ namespace Android.App
         internal View CreateView(Activity activity, ViewGroup container)
         {
             if (Activity != activity) OnAttach(activity);
-            return View = OnCreateView(activity.LayoutInflater, container, null);
+            return OnCreateView(activity.LayoutInflater, container, null);
         }
     }
 
@@ -398,7 +389,5 @@ namespace Android.App
             if (view != null) container.AddView(view);
             return this;
         }
-
-        public int Commit() => 0;
     }
 }

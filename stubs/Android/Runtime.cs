@@ -32,7 +32,6 @@ namespace Android.Runtime
             }
         }
 
-        public override void Send(SendOrPostCallback d, object state) => d(state);
         public override SynchronizationContext CreateCopy() => this;
         public override void OperationStarted() => Interlocked.Increment(ref pending);
 

@@ -302,7 +302,6 @@ namespace Android.Graphics
         public int Width { get; }
         public int Height { get; }
         public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap(width, height);
-        public Color GetPixel(int x, int y) => pixels[y * Width + x];
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < Width && y < Height) pixels[y * Width + x] = color; }
         /// <summary>How many pixels are dark, which is how the device shows a drawn bitmap.</summary>
         public int Ink => pixels.Count(p => p.R + p.G + p.B < 384);
@@ -344,6 +343,5 @@ namespace Android.Media
     {
         public ToneGenerator(Stream streamType, int volume) { }
         public bool StartTone(Tone toneType, int durationMs) { Platform.Events.Add("beep"); return true; }
-        public void Release() { }
     }
 }

@@ -46,10 +46,8 @@ namespace Android.Widget
         public TextView(Context context) : base(context) { }
         public string Text { get; set; } = string.Empty;
         public GravityFlags Gravity { get; set; }
-        public Color TextColor { get; private set; } = Color.Black;
-        public TypefaceStyle Style { get; private set; }
-        public void SetTextColor(Color color) { TextColor = color; }
-        public void SetTypeface(Typeface tf, TypefaceStyle style) { Style = style; }
+        public void SetTextColor(Color color) { }
+        public void SetTypeface(Typeface tf, TypefaceStyle style) { }
         public void SetTextSize(ComplexUnitType unit, float size) { }
         public override string State() => Text + Suffix;
     }

@@ -73,11 +73,11 @@ namespace MobileScan.Device
                 case "item":
                     return Do(() => ((ListView)Find(words[1])).PerformItemClick(int.Parse(words[2])));
                 case "tab":
-                    return Do(() => Platform.TopActivity.ActionBar.Tabs[int.Parse(words[1])].Select());
+                    return Do(() => Behind().ActionBar.Tabs[int.Parse(words[1])].Select());
                 case "menu":
                     return Do(() =>
                     {
-                        var activity = Platform.TopActivity;
+                        var activity = Behind();
                         var item = activity.OptionsMenu.FindItem(Platform.IdOf("Id", words[1]));
                         if (item == null || !item.IsVisible) throw new InvalidOperationException("no menu item " + words[1]);
                         activity.OnOptionsItemSelected(item);
@@ -146,6 +146,13 @@ namespace MobileScan.Device
         }
 
         private static Dialog TopDialog() => Platform.TopActivity?.Dialogs.LastOrDefault();
+
+        /// <summary>The top activity, whose action bar a dialog on top covers.</summary>
+        private static Activity Behind()
+        {
+            if (TopDialog() != null) throw new InvalidOperationException("a dialog covers the action bar");
+            return Platform.TopActivity;
+        }
 
         /// <summary>A view of the window on top: the top dialog if there is one, else the activity.</summary>
         private static View Find(string idName)

@@ -124,14 +124,19 @@ namespace Android.Content
         private readonly string path;
         private readonly Dictionary<string, string> entries;
 
-        public SharedPreferences(string path)
+        public SharedPreferences(string path) : this(path, File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path)) : new Dictionary<string, string>())
+        {
+        }
+
+        private SharedPreferences(string path, Dictionary<string, string> entries)
         {
             this.path = path;
-            entries = File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path)) : new Dictionary<string, string>();
+            this.entries = entries;
         }
 
         public string GetString(string key, string defValue) => entries.TryGetValue(key, out var value) ? value : defValue;
-        public ISharedPreferencesEditor Edit() => new SharedPreferences(path);
+        /// <summary>An editor holds only its changes; Commit lays them over what the file holds then.</summary>
+        public ISharedPreferencesEditor Edit() => new SharedPreferences(path, new Dictionary<string, string>());
         public ISharedPreferencesEditor PutString(string key, string value) { entries[key] = value; return this; }
 
         public bool Commit()

@@ -113,7 +113,9 @@ namespace MobileScan.Server
                         : routed.Any() ? DownloadResultEnum.Success : DownloadResultEnum.Notfound;
                     List<OrderResult> hotShots;
                     data.HotShotOrders.TryGetValue(request.DriverId, out hotShots);
-                    hotShots = (hotShots ?? new List<OrderResult>()).Where(o => !done.Contains(DoneKey(o))).ToList();
+                    // Hot shot orders the request names by id come as well, whoever they belong to.
+                    var requested = data.HotShotOrders.Values.SelectMany(l => l).Where(o => request.HotShotOrderIds?.Contains(o.ServerPkid) == true);
+                    hotShots = (hotShots ?? new List<OrderResult>()).Union(requested).Where(o => !done.Contains(DoneKey(o))).ToList();
                     result.OnDemandOrderResult = hotShots.Any() ? DownloadResultEnum.Success : DownloadResultEnum.DriverNotAssigned;
                     result.OrderResults = routed.Concat(hotShots).ToList();
                     result.ExceptionCodeResults = data.ExceptionCodes;

@@ -97,6 +97,8 @@ namespace MobileScan.Tests
             await helper.GetOrders("200", "pass200", "dev", null, "NOPE", BackendSystemEnum.Cxt, "");
             Assert.Equal(DownloadResultEnum.Notfound, helper.RoutedResult());
             Assert.Equal(DownloadResultEnum.DriverNotAssigned, helper.OnDemandResult());
+            await helper.GetOrders("200", "pass200", "dev", new List<string> { "7002" }, "R200", BackendSystemEnum.Cxt, "");
+            Assert.Equal(DownloadResultEnum.Success, helper.OnDemandResult());
         }
 
         [Fact]
@@ -194,6 +196,9 @@ namespace MobileScan.Tests
             db.Order.DeleteNotReadyToSend();
             Assert.Equal(2, db.Order.List().Count());
             Assert.Equal(3, db.Item.List().Count());
+            // An item whose order row is gone is skipped.
+            db.Item.Save(new Item { OrderId = 9999, Barcode = "ORPHAN", Expected = true });
+            Assert.Equal(0, db.Order.FindOrderIdByBarcode("ORPHAN"));
         }
 
         [Fact]

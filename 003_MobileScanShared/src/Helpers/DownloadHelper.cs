@@ -34,7 +34,7 @@ namespace MobileScan.Shared.Helpers
             { 
                 DeviceId = deviceId,
                 DriverId = driverId,
-                HotShotOrderIds = null,
+                HotShotOrderIds = hotShotIds,
                 Password = password,
                 RouteDate = routeDate,
                 RouteId = routeId,

@@ -32,9 +32,9 @@ namespace MobileScan.Shared.Repository
             if (pt.Id == 0) //only set on insert
             {
                 pt.TimeZoneName = TimeZoneInfo.Local.DisplayName;
-                // Taken at the time of saving, not at the point's Time, so a point saved after a
-                // daylight saving change gets the new offset.
-                pt.UtcOffsetMinutes = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalMinutes;
+                // Taken at the point's own Time, so a point saved after a daylight saving change
+                // keeps the offset it was recorded under.
+                pt.UtcOffsetMinutes = TimeZoneInfo.Local.GetUtcOffset(pt.Time).TotalMinutes;
             }
             return Db.SaveEntity(pt);
         }

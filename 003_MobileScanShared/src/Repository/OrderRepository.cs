@@ -160,10 +160,9 @@ namespace MobileScan.Shared.Repository
             // then let's get the orders not 'null' or 'arrivals' by items
             foreach (var item in items)
             {
-                // Order is taken as found for every item's OrderId; an item whose order row is
-                // gone would leave it null here.
+                // An item whose order row is gone leaves Order null and is skipped.
                 Order = Get(item.OrderId);
-                if (Order.OrderClass != OrderClassEnum.Null && Order.OrderClass != OrderClassEnum.Arrival)
+                if (Order != null && Order.OrderClass != OrderClassEnum.Null && Order.OrderClass != OrderClassEnum.Arrival)
                     return Order.Id;
             }
             // 0 means no match, since saved orders have nonzero ids.

@@ -195,6 +195,7 @@ namespace Android.Net
         private readonly string text;
         private Uri(string text) { this.text = text; }
         public static Uri Parse(string uriString) => new Uri(uriString);
+        public static string Encode(string s) => System.Uri.EscapeDataString(s);
         public override string ToString() => text;
     }
 }

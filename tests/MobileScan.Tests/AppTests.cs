@@ -15,6 +15,8 @@ namespace MobileScan.Tests
         {
             var s = new AppSession();
             Assert.Contains("dialogTitle: Sign in", s.Screen);
+            // A key event from the soft keyboard has no input device.
+            Android.Runtime.Platform.TopActivity.DispatchKeyEvent(new Android.Views.KeyEvent());
             s.Do("click logInButton");
             Assert.Contains("dialogTitle: Sign in", s.Screen);
             Assert.DoesNotContain("working", s.Screen);
@@ -185,7 +187,7 @@ namespace MobileScan.Tests
             Assert.Contains("detailHeader: Scan items - Delivery", s.Screen);
             Assert.Equal("DOCK-12", s.Order("5003", OrderClassEnum.Delivery).ArrivalScanActualValue);
             s.Do("back", "menu menu_map");
-            Assert.Contains("event: intent for another app: android.intent.action.VIEW geo:0,0?q=600 Example Ave,Fort Worth, TX 76103", s.Screen);
+            Assert.Contains("event: intent for another app: android.intent.action.VIEW geo:0,0?q=600%20Example%20Ave%2CFort%20Worth%2C%20TX%2076103", s.Screen);
 
             s.Do("click exceptionButton");
             Assert.Contains("0: Refused by customer", s.Screen);
@@ -302,17 +304,19 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public void A9_A_return_order_is_sent_before_validation_and_goes_back_to_the_list()
+        public void A9_A_return_order_is_sent_after_validation_and_goes_back_to_the_list()
         {
             var s = SignedIn("100", 0);
             s.Do("scan RET-5004", "click nextButton", "click itemScan_nextBtn");
             Assert.Contains("nextButton: <right_arrow>", s.Screen);
             s.Do("type firstName A", "type lastName L", "click signButton", "draw SignatureParent " + Stroke(60), "click ButtonSignatureOk", "click nextButton");
             Assert.Contains("dialog: Missing data", s.Screen);
-            Assert.True(s.Uploaded("5004", OrderClassEnum.Return));
+            Assert.False(s.Uploaded("5004", OrderClassEnum.Return));
+            Assert.False(s.Order("5004", OrderClassEnum.Return).ReadyToSend);
 
             s.Do("dialog positive", "type lastName Lee", "click nextButton");
             Assert.Contains("== Express ==", s.Screen);
+            Assert.True(s.Uploaded("5004", OrderClassEnum.Return));
         }
 
         [Fact]
@@ -331,6 +335,8 @@ namespace MobileScan.Tests
             Assert.Contains("LabelReturnScanned: (+4)", s.Screen);
             s.Do("item ScannedItemsList 1", "dialog positive", "click ButtonTamperAdd", "click ButtonTamperAdd", "click ButtonTamperMinus");
             Assert.DoesNotContain("R2", s.Screen);
+            Assert.Contains("EditTamperTotes: [1]", s.Screen);
+            s.Do("back", "click nextButton");
             Assert.Contains("EditTamperTotes: [1]", s.Screen);
             s.Do("click ButtonReturnComplete");
             Assert.Contains("== Express ==", s.Screen);

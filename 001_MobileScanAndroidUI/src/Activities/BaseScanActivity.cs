@@ -30,7 +30,7 @@ namespace MobileScan.AndroidUI.Activities
         public static string ScanditAppKey = "YOUR_SCANDIT_APP_KEY";
         /// <summary>
         /// Set to the most recently created or restarted activity in OnCreate and OnStart, so
-        /// broadcasts reach the screen on top; never cleared in this class.
+        /// broadcasts reach the screen on top; cleared in OnDestroy if it still holds that activity.
         /// </summary>
         public static BaseScanActivity Instance;
         /// <summary>
@@ -123,7 +123,7 @@ namespace MobileScan.AndroidUI.Activities
         /// </summary>
         public override bool DispatchKeyEvent(KeyEvent e)
         {
-            Log.Info("Keys", "Device Name: {0} KeyCode {1,3} e.action {2,10}, key event: {3}", e.Device.Name, e.KeyCode, e.Action, e.ToString());
+            Log.Info("Keys", "Device Name: {0} KeyCode {1,3} e.action {2,10}, key event: {3}", e.Device?.Name, e.KeyCode, e.Action, e.ToString());
             return base.DispatchKeyEvent(e);
         }
 
@@ -163,6 +163,14 @@ namespace MobileScan.AndroidUI.Activities
             // Also releases the inline camera; StopScanning does nothing unless scanning was
             // started.
             StopScanning();
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+
+            if (Instance == this)
+                Instance = null;
         }
 
         protected override void OnPause()
@@ -226,7 +234,7 @@ namespace MobileScan.AndroidUI.Activities
             if (scanditPicker == null)
                 return;
 
-            if (holdScanditScanning)
+            if (!holdScanditScanning)
                 return;
 
             scanditPicker.ResumeScanning();
@@ -272,6 +280,14 @@ namespace MobileScan.AndroidUI.Activities
 
             if (IsScanditScanning())
                 return;
+
+            // Already shown but idle: only start it, so the layout params are not swapped again.
+            if (scanditPicker != null && scanditPicker.Visibility == ViewStates.Visible)
+            {
+                if (startScanning)
+                    StartScanning();
+                return;
+            }
 
             if (scanditPicker == null)
             {

@@ -132,10 +132,10 @@ namespace MobileScan.AndroidUI.Activities
 		public override bool OnCreateOptionsMenu(IMenu menu)
 		{
 			MenuInflater.Inflate(Resource.Menu.ItemScanMenu, menu);
-			// Both filter-stop menu items start hidden. InvalidateOptionsMenu rebuilds the menu
-			// through this method, so they are hidden again each time.
+			// The remove-filter item shows only while a filter order is set, and the filter-stop item
+			// stays hidden. InvalidateOptionsMenu rebuilds the menu through this method.
 			var item = menu.FindItem(Resource.Id.itemScan_menu_rejectFilterStop);
-			item.SetVisible(false);
+			item.SetVisible(filterOrder != null);
 			item = menu.FindItem(Resource.Id.itemScan_menu_filterStop);
 			item.SetVisible(false);
 			return base.OnCreateOptionsMenu(menu);
@@ -363,7 +363,7 @@ namespace MobileScan.AndroidUI.Activities
 			// left unchanged.
 			if (eventArgs.Barcode.StartsWith(GetString(Resource.String.doorScan)))
 			{
-				order.ArrivalScanActualValue = eventArgs.Barcode.Replace(GetString(Resource.String.doorScan), string.Empty);
+				order.ArrivalScanActualValue = eventArgs.Barcode.Substring(GetString(Resource.String.doorScan).Length);
 				order.ArrivalTime = Utility.CurrentDateTime();
 				App.Current.Db.Order.Save(order);
 				Utility.Beep();
@@ -465,6 +465,12 @@ namespace MobileScan.AndroidUI.Activities
 
 		public void AssignItemToOrderAndAdd(Item newItem, bool isManuallyAdded)
 		{
+			// With a filter order selected, the item goes to that order.
+			if (filterOrder != null)
+			{
+				SaveItemForLoadOrMerged(newItem, filterOrder, isManuallyAdded);
+				return;
+			}
 			if (isManuallyAdded && ProcessedManuallyAddedForDuplicate(newItem, null))
 			{
 				return;

@@ -96,16 +96,7 @@ namespace MobileScan.AndroidUI.Activities
 
 		private void NextButtonClicked (object sender, EventArgs eventArgs)
 		{
-			// For a return, the order is marked ready and sent before validation, so a return is
-			// sent even if the dialog below then reports missing data.
-			if (order.OrderClass == OrderClassEnum.Return) {
-				order.ReadyToSend = true;
-			}
 			SaveData ();
-
-			if (order.OrderClass == OrderClassEnum.Return) {
-				App.Current.SendDataNow ();
-			}
 
 			if (!ValidateData ()) {
 				var builder = new AlertDialog.Builder (this);
@@ -117,9 +108,12 @@ namespace MobileScan.AndroidUI.Activities
 				builder.Show ();
 				return;
 			}
-			// A return clears back to the order list, while other classes go on to the return
-			// screen and keep this screen on the stack.
+			// A validated return is marked ready, sent and cleared back to the order list, while
+			// other classes go on to the return screen and keep this screen on the stack.
 			if (order.OrderClass == OrderClassEnum.Return) {
+				order.ReadyToSend = true;
+				SaveData ();
+				App.Current.SendDataNow ();
 				var intent = new Intent (this, typeof(OrderListActivity));
 				intent.AddFlags (ActivityFlags.ClearTop);
 				intent.AddFlags (ActivityFlags.NoAnimation);

@@ -57,9 +57,10 @@ namespace MobileScan.AndroidUI.Activities
 				Utility.Beep ();
 				return;
 			}
-			// The prefix is removed before storing, so a prefixed scan keeps only the part after
-			// it, e.g. a prefix "X" and the scan "X123" give "123".
-			order.ArrivalScanActualValue = eventArgs.Barcode.Replace (GetString (Resource.String.scanPrefix), string.Empty);
+			// A leading prefix is removed before storing, so a prefixed scan keeps only the part
+			// after it, e.g. a prefix "X" and the scan "X123" give "123".
+			var prefix = GetString (Resource.String.scanPrefix);
+			order.ArrivalScanActualValue = eventArgs.Barcode.StartsWith (prefix) ? eventArgs.Barcode.Substring (prefix.Length) : eventArgs.Barcode;
 			order.ArrivalTime = Utility.CurrentDateTime ();
 			App.Current.Db.Order.Save (order);
 			var intent = new Intent (this, typeof(ItemScanActivity));
@@ -193,9 +194,9 @@ namespace MobileScan.AndroidUI.Activities
 
 		private void MapButtonClicked ()
 		{
-			// The address and city line go unencoded into the query of a geo URI with 0,0
+			// The address and city line go encoded into the query of a geo URI with 0,0
 			// coordinates, so the maps app finds the place by address.
-			var geoUri = Android.Net.Uri.Parse (string.Format ("geo:0,0?q={0},{1}", order.Address, order.CityStZip));
+			var geoUri = Android.Net.Uri.Parse ("geo:0,0?q=" + Android.Net.Uri.Encode (string.Format ("{0},{1}", order.Address, order.CityStZip)));
 			var mapIntent = new Intent (Intent.ActionView, geoUri);
 			StartActivity (mapIntent);
 		}
@@ -310,7 +311,7 @@ namespace MobileScan.AndroidUI.Activities
 				textView.SetTextSize (ComplexUnitType.Px, (float)Resources.GetDimensionPixelSize (bold ? Resource.Dimension.text_font_size_large : Resource.Dimension.text_font_size_medium));
 			}
 			textView.SetPadding (Resources.GetDimensionPixelSize (Resource.Dimension.padding_medium), 0, 0, 0);
-			textView.Gravity = centered ? GravityFlags.CenterVertical : textView.Gravity;
+			textView.Gravity = centered ? GravityFlags.Center : textView.Gravity;
 			linearLayout.AddView (textView);
 		}
 

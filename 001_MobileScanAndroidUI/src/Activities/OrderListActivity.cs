@@ -528,9 +528,8 @@ namespace MobileScan.AndroidUI.Activities {
             var barcode = preferences.GetString("Barcode", string.Empty);
             scanTime = DateTime.SpecifyKind(scanTime, DateTimeKind.Local);
             Log.Info("ARRIVALSCAN", (Utility.CurrentDateTime() - scanTime).TotalHours.ToString());
-            // Scans two hours old or more are dropped. The comparison uses UtcNow against a time
-            // marked Local, so any offset between local time and UTC shifts the cutoff by that
-            // amount.
+            // Scans two hours old or more are dropped. ScanTime holds a UTC clock time, and
+            // subtracting DateTime values ignores their Kind, so the Local mark shifts nothing.
             if ((DateTime.UtcNow - scanTime).TotalHours >= 2) {
                 SaveArrivalScanPreferences(string.Empty, Utility.CurrentDateTime());
                 return;

@@ -64,6 +64,7 @@ namespace MobileScan.AndroidUI.Activities
             scanditCameraButton.Visibility = HideCameraOptions()? ViewStates.Gone : ViewStates.Visible;
 
             numReturnTotesView = FindViewById<EditText>(Resource.Id.EditTamperTotes);
+            numReturnTotesView.Text = order.EmptyTotes.ToString();
             var minusButton = FindViewById<ImageButton>(Resource.Id.ButtonTamperMinus);
             minusButton.Click += MinusButtonClicked;
             var addButton = FindViewById<ImageButton>(Resource.Id.ButtonTamperAdd);
@@ -398,6 +399,7 @@ namespace MobileScan.AndroidUI.Activities
                 {
                     ManualScan(returnItem);
                 }
+                ((Dialog)sender).Dismiss();
             });
             alert.SetNegativeButton("Cancel", (sender, args) => { });
             alert.Show();

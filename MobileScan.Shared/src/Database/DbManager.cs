@@ -20,15 +20,15 @@ namespace MobileScan.Shared.Database
 
         public DbManager(SQLiteConnection conn)
         {
-            // A single base manager is created here, so every repository works against the same
+            // A single database is created here, so every repository works against the same
             // tables.
-            MobileScanDatabase baseManager = new MobileScanDatabase(conn);
+            MobileScanDatabase database = new MobileScanDatabase(conn);
 
-            this.Order = new OrderRepository(baseManager);
-            this.Item = new ItemRepository(baseManager);
-            this.Gps = new GpsPointRepository(baseManager);
-            this.ExceptionCode = new ExceptionCodeRepository(baseManager);
-            this.ReturnItem = new ReturnItemRepository(baseManager);
+            this.Order = new OrderRepository(database);
+            this.Item = new ItemRepository(database);
+            this.Gps = new GpsPointRepository(database);
+            this.ExceptionCode = new ExceptionCodeRepository(database);
+            this.ReturnItem = new ReturnItemRepository(database);
         }
 
         /// <summary>

@@ -83,10 +83,10 @@ namespace MobileScan.Shared.Helpers
             }
             //any order not updated by this download should be removed, these must be old orders;
             //orders ready to send were left alone above and keep their unsent scans
-            IEnumerable<Order> not_updated_list = db.Order.GetNotUpdated(utcTimeNow).Where(o => !o.ReadyToSend);
+            IEnumerable<Order> notUpdatedList = db.Order.GetNotUpdated(utcTimeNow).Where(o => !o.ReadyToSend);
             // Items and return items are deleted before their order, so no rows are left pointing
             // at a removed order id.
-            foreach (Order order in not_updated_list)
+            foreach (Order order in notUpdatedList)
             {
                 db.Item.DeleteFromOrderId(order.Id);
                 db.ReturnItem.DeleteFromOrderId(order.Id);
@@ -118,13 +118,13 @@ namespace MobileScan.Shared.Helpers
                     // For example, pickup "A" and service "B" with ServerPkid 7 end with the
                     // pickup's FromToName set to "B" and the delivery's set to "A". If no delivery
                     // order matches, the pickup stays blank.
-                    Order sve = hotShotList.Find(o => (o.ServerPkid == order.ServerPkid && o.OrderClass == OrderClassEnum.Delivery));
-                    if (sve != null)
+                    Order deliveryOrder = hotShotList.Find(o => (o.ServerPkid == order.ServerPkid && o.OrderClass == OrderClassEnum.Delivery));
+                    if (deliveryOrder != null)
                     {
-                        order.FromToName = sve.Name;
-                        sve.FromToName = order.Name;
+                        order.FromToName = deliveryOrder.Name;
+                        deliveryOrder.FromToName = order.Name;
                         db.Order.Save(order);
-                        db.Order.Save(sve);
+                        db.Order.Save(deliveryOrder);
                     }
                 }
             }

@@ -90,8 +90,8 @@ namespace MobileScan.Shared.Helpers
                 uploadData.GpsPoints.Add(BuildGpsUpload(gpsPoint));
             }
 
-            var r = await RequestService.UploadGpsAsync(uploadData);
-            if (r != Json.Enum.UploadResultEnum.Success) return r;
+            var result = await RequestService.UploadGpsAsync(uploadData);
+            if (result != Json.Enum.UploadResultEnum.Success) return result;
             // Only the points read before the upload are deleted, so points saved during the
             // request stay for the next upload.
             foreach (var gpsPoint in gpsData)

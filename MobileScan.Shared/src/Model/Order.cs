@@ -169,8 +169,8 @@ namespace MobileScan.Shared.Model
         {
             get
             {
-                // Station alone still falls through to line 459 and returns Reference2, which is
-                // empty or null.
+                // Station alone still falls through and returns Reference2, which is empty or
+                // null.
                 if (string.IsNullOrEmpty(Reference1) && string.IsNullOrEmpty(Reference2) && string.IsNullOrEmpty(Station)) return string.Empty;
                 if (string.IsNullOrEmpty(Reference1)) return Reference2;
                 if (string.IsNullOrEmpty(Reference2)) return Reference1;

@@ -53,9 +53,7 @@ namespace MobileScan.Shared.Repository
 
         public IEnumerable<Item> ListFromOrderId(int orderId)
         {
-            // Only the first argument is bound; the second repeat of orderId has no placeholder to
-            // fill.
-            return Db.GetQuery<Item>("select * from Item where OrderId=? ",orderId, orderId);
+            return Db.GetQuery<Item>("select * from Item where OrderId=? ",orderId);
         }
 
         /// <summary>

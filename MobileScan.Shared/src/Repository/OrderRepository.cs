@@ -88,7 +88,7 @@ namespace MobileScan.Shared.Repository
 
         IEnumerable<Order> RoutedOrderListWithMerged()
         {
-            return Db.GetQuery<Order>("select * from [Order] where OrderType=? and ReadyToSend =?", OrderTypeEnum.Routed, false);;
+            return Db.GetQuery<Order>("select * from [Order] where OrderType=? and ReadyToSend =?", OrderTypeEnum.Routed, false);
         }
 
         public IEnumerable<Order> HotShotOrderList()
@@ -154,16 +154,16 @@ namespace MobileScan.Shared.Repository
             var items = itemRepository.GetItemByBarcode(barcode);
 
             // let's first get the orders ( that are not 'null' or 'arrivals' by reference )
-            var Order = GetOrdersByReferenceFields(barcode).ToList().FirstOrDefault(o => o.OrderClass != OrderClassEnum.Null && o.OrderClass != OrderClassEnum.Arrival);
-            if (Order != null)
-                return Order.Id;
+            var order = GetOrdersByReferenceFields(barcode).ToList().FirstOrDefault(o => o.OrderClass != OrderClassEnum.Null && o.OrderClass != OrderClassEnum.Arrival);
+            if (order != null)
+                return order.Id;
             // then let's get the orders not 'null' or 'arrivals' by items
             foreach (var item in items)
             {
-                // An item whose order row is gone leaves Order null and is skipped.
-                Order = Get(item.OrderId);
-                if (Order != null && Order.OrderClass != OrderClassEnum.Null && Order.OrderClass != OrderClassEnum.Arrival)
-                    return Order.Id;
+                // An item whose order row is gone leaves order null and is skipped.
+                order = Get(item.OrderId);
+                if (order != null && order.OrderClass != OrderClassEnum.Null && order.OrderClass != OrderClassEnum.Arrival)
+                    return order.Id;
             }
             // 0 means no match, since saved orders have nonzero ids.
             return 0;

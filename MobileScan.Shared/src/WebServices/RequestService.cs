@@ -27,7 +27,7 @@ namespace MobileScan.Shared.WebServices
         #region Methods
 
         /// <summary>
-        /// Mehtod to login
+        /// Method to login
         /// </summary>
         /// <param name="loginRequest">LoginRequest Object</param>
         /// <returns>Login Result</returns>
@@ -55,7 +55,7 @@ namespace MobileScan.Shared.WebServices
         }
 
         /// <summary>
-        /// Mehtod to get the route list
+        /// Method to get the route list
         /// </summary>
         /// <param name="loginRequest">LoginRequest Object</param>
         /// <returns>Route Result</returns>
@@ -83,7 +83,7 @@ namespace MobileScan.Shared.WebServices
         }
 
         /// <summary>
-        /// Mehtod to get all New Orders
+        /// Method to get all New Orders
         /// </summary>
         /// <param name="orderListRequest">OrderListRequest Object</param>
         /// <returns>Async Task Order List</returns>
@@ -108,7 +108,7 @@ namespace MobileScan.Shared.WebServices
         }
 
         /// <summary>
-        /// Mehtod to upload finished Orders
+        /// Method to upload finished Orders
         /// </summary>
         /// <param name="ordersUpload">Ordernumber List as OrdersUpload Object</param>
         /// <returns></returns>
@@ -133,7 +133,7 @@ namespace MobileScan.Shared.WebServices
         }
 
         /// <summary>
-        /// Mehtod to upload driver position
+        /// Method to upload driver position
         /// </summary>
         /// <param name="gpsPointsUpload">List of gpsPoints as GpsPointsUpload Object</param>
         /// <returns></returns>

@@ -48,7 +48,7 @@ namespace MobileScan.AndroidUI.Activities
 
         private bool isMotorola;
         
-        private DataReadyToSendBroadcastReceiver communicationServiceBroadcastReceiver;
+        private DataReadyToSendBroadcastReceiver dataReadyToSendBroadcastReceiver;
         private MotorolaBarcodeScannedBroadcastReceiver motorolaBarcodeScannedBroadcastReceiver;
 
         protected override void OnCreate(Bundle bundle)
@@ -64,7 +64,7 @@ namespace MobileScan.AndroidUI.Activities
             {
                 motorolaBarcodeScannedBroadcastReceiver = new MotorolaBarcodeScannedBroadcastReceiver();
             }
-            communicationServiceBroadcastReceiver = new DataReadyToSendBroadcastReceiver();
+            dataReadyToSendBroadcastReceiver = new DataReadyToSendBroadcastReceiver();
         }
 
         /// <summary>
@@ -135,17 +135,17 @@ namespace MobileScan.AndroidUI.Activities
 
             if (isMotorola)
             {
-                var filter1 = new IntentFilter(MotorolaBarcodeScannedBroadcastReceiver.BARCODESCANNED);
-                filter1.AddCategory(Intent.CategoryDefault);
+                var barcodeScannedFilter = new IntentFilter(MotorolaBarcodeScannedBroadcastReceiver.BARCODESCANNED);
+                barcodeScannedFilter.AddCategory(Intent.CategoryDefault);
                 // Registered on the activity's context rather than through LocalBroadcastManager,
                 // so broadcasts sent from outside this app can reach it.
-                this.RegisterReceiver(motorolaBarcodeScannedBroadcastReceiver, filter1);
+                this.RegisterReceiver(motorolaBarcodeScannedBroadcastReceiver, barcodeScannedFilter);
             }
 
-            var filter2 = new IntentFilter(DataReadyToSendBroadcastReceiver.READYTOSEND);
-            filter2.AddCategory(Intent.CategoryDefault);
+            var readyToSendFilter = new IntentFilter(DataReadyToSendBroadcastReceiver.READYTOSEND);
+            readyToSendFilter.AddCategory(Intent.CategoryDefault);
             // LocalBroadcastManager delivers only broadcasts sent within this process.
-            LocalBroadcastManager.GetInstance(this).RegisterReceiver(communicationServiceBroadcastReceiver, filter2);
+            LocalBroadcastManager.GetInstance(this).RegisterReceiver(dataReadyToSendBroadcastReceiver, readyToSendFilter);
         }
 
         protected override void OnStop()
@@ -159,7 +159,7 @@ namespace MobileScan.AndroidUI.Activities
                 this.UnregisterReceiver(motorolaBarcodeScannedBroadcastReceiver);
             }
 
-            LocalBroadcastManager.GetInstance(this).UnregisterReceiver(communicationServiceBroadcastReceiver);
+            LocalBroadcastManager.GetInstance(this).UnregisterReceiver(dataReadyToSendBroadcastReceiver);
             // Also releases the inline camera; StopScanning does nothing unless scanning was
             // started.
             StopScanning();
@@ -423,7 +423,7 @@ namespace MobileScan.AndroidUI.Activities
             saveLayoutParams = currentLayoutParams;
         }
 
-        #region ISCanditSDKListerers
+        #region IScanditSDKListener
 
         /// <summary>
         /// Cancel from the overlay collapses the inline view the same way leaving the screen does.

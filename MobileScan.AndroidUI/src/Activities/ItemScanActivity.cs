@@ -241,10 +241,7 @@ namespace MobileScan.AndroidUI.Activities
 
 				if (order.OrderClass == OrderClassEnum.Load)
 				{
-					// Inside this branch the OrderClass is always Load, so otherType is always
-					// Delivery.
-					var otherType = order.OrderClass == OrderClassEnum.Load ? OrderClassEnum.Delivery : OrderClassEnum.Load;
-					var otherOrder = App.Current.Db.Order.Get(order.ServerPkid, otherType);
+					var otherOrder = App.Current.Db.Order.Get(order.ServerPkid, OrderClassEnum.Delivery);
 					if (otherOrder != null)
 					{
 						var currentItems = App.Current.Db.Item.ListFromOrderId(order.Id);
@@ -296,12 +293,12 @@ namespace MobileScan.AndroidUI.Activities
 
 				App.Current.SendDataNow();
 
-				Intent i = new Intent(this, typeof(OrderListActivity));
+				Intent intent = new Intent(this, typeof(OrderListActivity));
 				// ClearTop returns to an existing OrderListActivity and removes this screen and
 				// any screens above it from the stack.
-				i.AddFlags(ActivityFlags.ClearTop);
-				i.AddFlags(ActivityFlags.NoAnimation);
-				this.StartActivity(i);
+				intent.AddFlags(ActivityFlags.ClearTop);
+				intent.AddFlags(ActivityFlags.NoAnimation);
+				this.StartActivity(intent);
 				OverridePendingTransition(0, 0);
 			}
 			else
@@ -338,14 +335,6 @@ namespace MobileScan.AndroidUI.Activities
 				return;
 			}
 			ShowScanditScan();
-		}
-
-		public override ActionBar ActionBar
-		{
-			get
-			{
-				return base.ActionBar;
-			}
 		}
 
 		void CameraScan()
@@ -612,28 +601,28 @@ namespace MobileScan.AndroidUI.Activities
 			UpdateScanCount();
 		}
 
-		private View GetBarcodeHeaderTextView(Item itm)
+		private View GetBarcodeHeaderTextView(Item item)
 		{
-			// The local order hides the field. For EmptyBin the owning order is looked up by
-			// TmsOrderId, otherwise by OrderId. A null result falls back to a plain barcode title.
-			var order = this.order.OrderClass == OrderClassEnum.EmptyBin ? App.Current.Db.Order.GetOrderByTmsOrderId(itm.TmsOrderId) : App.Current.Db.Order.Get(itm.OrderId);
-			if (order == null)
+			// For EmptyBin the item's own order is looked up by TmsOrderId, otherwise by OrderId.
+			// A null result falls back to a plain barcode title.
+			var itemOrder = order.OrderClass == OrderClassEnum.EmptyBin ? App.Current.Db.Order.GetOrderByTmsOrderId(item.TmsOrderId) : App.Current.Db.Order.Get(item.OrderId);
+			if (itemOrder == null)
 			{
 				return null;
 			}
 			var barcodeHeader = LayoutInflater.Inflate(Resource.Layout.ItemScanAlertDialogHeader, null);
 			var codeTextView = barcodeHeader.FindViewById<TextView>(Resource.Id.itemScanAlertHeaderCode);
 
-			codeTextView.Text = itm.Barcode;
+			codeTextView.Text = item.Barcode;
 
 			var nameTextView = barcodeHeader.FindViewById<TextView>(Resource.Id.itemScanAlertHeaderName);
-			nameTextView.Text = order.Name;
+			nameTextView.Text = itemOrder.Name;
 
 			var address1TextView = barcodeHeader.FindViewById<TextView>(Resource.Id.itemScanAlertHeaderAddress1);
-			address1TextView.Text = order.Address;
+			address1TextView.Text = itemOrder.Address;
 
 			var address2TextView = barcodeHeader.FindViewById<TextView>(Resource.Id.itemScanAlertHeaderAddress2);
-			address2TextView.Text = order.CityStZip;
+			address2TextView.Text = itemOrder.CityStZip;
 
 			return barcodeHeader;
 		}

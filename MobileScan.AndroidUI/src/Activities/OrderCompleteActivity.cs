@@ -22,8 +22,8 @@ namespace MobileScan.AndroidUI.Activities
 		/// this screen shows again.
 		/// </summary>
 		public Order order;
-		private EditText FirstNameView;
-		private EditText LastNameView;
+		private EditText firstNameView;
+		private EditText lastNameView;
 
 		protected override void OnCreate (Bundle savedInstanceState)
 		{
@@ -40,10 +40,10 @@ namespace MobileScan.AndroidUI.Activities
 			nextButton.Click += NextButtonClicked;
 			var signButton = FindViewById<ImageButton> (Resource.Id.signButton);
 			signButton.Click += SignatureButtonClicked;
-			FirstNameView = FindViewById<EditText> (Resource.Id.firstName);
-			FirstNameView.Text = order.FirstName;
-			LastNameView = FindViewById<EditText> (Resource.Id.lastName);
-			LastNameView.Text = order.LastName;
+			firstNameView = FindViewById<EditText> (Resource.Id.firstName);
+			firstNameView.Text = order.FirstName;
+			lastNameView = FindViewById<EditText> (Resource.Id.lastName);
+			lastNameView.Text = order.LastName;
 		}
 
 		public override void OnBackPressed ()
@@ -70,8 +70,8 @@ namespace MobileScan.AndroidUI.Activities
 
 			if (!string.IsNullOrEmpty (order.Signature)) {
 				var imageView = FindViewById<ImageView> (Resource.Id.signatureImageView);
-				var sph = new Shared.Helpers.SignaturePointHelper (order.Signature);
-				var signView = new SignatureView (this, null, sph);
+				var signatureHelper = new Shared.Helpers.SignaturePointHelper (order.Signature);
+				var signView = new SignatureView (this, null, signatureHelper);
 				// The image view is sized to half the size the signature view reports, so it shows
 				// a smaller preview of the captured signature.
 				imageView.LayoutParameters.Height = signView.SignatureHeight / 2;
@@ -89,8 +89,8 @@ namespace MobileScan.AndroidUI.Activities
 
 		private void SaveData ()
 		{
-			order.FirstName = FirstNameView.Text;
-			order.LastName = LastNameView.Text;
+			order.FirstName = firstNameView.Text;
+			order.LastName = lastNameView.Text;
 			App.Current.Db.Order.Save (order);
 		}
 

@@ -33,7 +33,7 @@ namespace MobileScan.AndroidUI.Activities
 			order = App.Current.Db.Order.Get (orderId);
 			SetContentView (Resource.Layout.OrderDetailLayout);
 			nextButton = FindViewById<ImageButton> (Resource.Id.nextButton);
-			nextButton.Click += NextButtonCLicked;
+			nextButton.Click += NextButtonClicked;
 			var prevButton = FindViewById<ImageButton> (Resource.Id.prevButton);
 			prevButton.Click += PrevButtonClicked;
 			detailHeader = FindViewById<TextView> (Resource.Id.detailHeader);
@@ -125,11 +125,11 @@ namespace MobileScan.AndroidUI.Activities
 				}
 				App.Current.Db.Order.Save (selectedOrder);
 
-				var llor = App.Current.Db.Order.PossibleMergeOrders (order).ToList ();
-				mergeListAdapter.SetAdapterData (llor);
+				var updatedMergeOrders = App.Current.Db.Order.PossibleMergeOrders (order).ToList ();
+				mergeListAdapter.SetAdapterData (updatedMergeOrders);
 				// This order is marked merged out while at least one candidate is merged in, and
 				// goes back to None when the last one is removed.
-				order.OrderMerge = llor.Any (om => om.OrderMerge == OrderMergeEnum.MergedSecondary) ? OrderMergeEnum.MergedPrimary : OrderMergeEnum.NotMerged;
+				order.OrderMerge = updatedMergeOrders.Any (om => om.OrderMerge == OrderMergeEnum.MergedSecondary) ? OrderMergeEnum.MergedPrimary : OrderMergeEnum.NotMerged;
 				App.Current.Db.Order.Save (order);
 			};
 			dialog.Show ();
@@ -142,21 +142,21 @@ namespace MobileScan.AndroidUI.Activities
 			button.Click += (s, args) => {
 				// All candidates are unmerged first, so after auto merge exactly the matching
 				// orders stay merged into this one.
-				foreach (var order in possibleMergeOrders) {
-					order.OrderMerge = OrderMergeEnum.NotMerged;
-					order.MergeOrderId = 0;
-					App.Current.Db.Item.UpdateMergeOrderId (order.Id, 0);
-					App.Current.Db.Order.Save (order);
+				foreach (var mergeOrder in possibleMergeOrders) {
+					mergeOrder.OrderMerge = OrderMergeEnum.NotMerged;
+					mergeOrder.MergeOrderId = 0;
+					App.Current.Db.Item.UpdateMergeOrderId (mergeOrder.Id, 0);
+					App.Current.Db.Order.Save (mergeOrder);
 				}
-				foreach (var order in matchingOrders) {
-					order.OrderMerge = OrderMergeEnum.MergedSecondary;
-					order.MergeOrderId = this.order.Id;
-					App.Current.Db.Item.UpdateMergeOrderId (order.Id, this.order.Id);
-					App.Current.Db.Order.Save (order);
+				foreach (var mergeOrder in matchingOrders) {
+					mergeOrder.OrderMerge = OrderMergeEnum.MergedSecondary;
+					mergeOrder.MergeOrderId = order.Id;
+					App.Current.Db.Item.UpdateMergeOrderId (mergeOrder.Id, order.Id);
+					App.Current.Db.Order.Save (mergeOrder);
 				}
-				this.order.OrderMerge = OrderMergeEnum.MergedPrimary;
-				App.Current.Db.Order.Save (this.order);
-				mergeListAdapter.SetAdapterData (App.Current.Db.Order.PossibleMergeOrders (this.order).ToList ());
+				order.OrderMerge = OrderMergeEnum.MergedPrimary;
+				App.Current.Db.Order.Save (order);
+				mergeListAdapter.SetAdapterData (App.Current.Db.Order.PossibleMergeOrders (order).ToList ());
 			};
 		}
 
@@ -177,19 +177,19 @@ namespace MobileScan.AndroidUI.Activities
 
 			var exceptionCodeList = App.Current.Db.ExceptionCode.GetForOrders (LanguageEnum.English, order.ExceptionKey);
 			var listAdapter = new ExceptionCodeAdapter (this, exceptionCodeList);
-			var builder2 = new AlertDialog.Builder (this);
-			builder2.SetCancelable (false);
-			builder2.SetTitle ("Exception codes");
-			builder2.SetAdapter (listAdapter, (dialog, args) => {
+			var codeListBuilder = new AlertDialog.Builder (this);
+			codeListBuilder.SetCancelable (false);
+			codeListBuilder.SetTitle ("Exception codes");
+			codeListBuilder.SetAdapter (listAdapter, (dialog, args) => {
 				var selectedCode = listAdapter [args.Which];
 				SelectExceptionCode (selectedCode.Code);
 				((AlertDialog)dialog).Dismiss ();
 			});
 
-			builder2.SetNegativeButton ("Cancel", (dialog, args) => {
+			codeListBuilder.SetNegativeButton ("Cancel", (dialog, args) => {
 				return;
 			});
-			builder2.Show ();
+			codeListBuilder.Show ();
 		}
 
 		private void MapButtonClicked ()
@@ -201,7 +201,7 @@ namespace MobileScan.AndroidUI.Activities
 			StartActivity (mapIntent);
 		}
 
-		private void NextButtonCLicked (object sender, EventArgs e)
+		private void NextButtonClicked (object sender, EventArgs e)
 		{
 			var intent = new Intent (this, typeof(ItemScanActivity));
 			intent.PutExtra ("orderId", order.Id);
@@ -224,9 +224,9 @@ namespace MobileScan.AndroidUI.Activities
 				default:
 					BuildOrderDetailDelivery (order);
 					var mergedOrders = App.Current.Db.Order.MergeList (order.Id);
-					foreach (var m in mergedOrders) {
+					foreach (var mergedOrder in mergedOrders) {
 						BuildMergeSeparator ();
-						BuildOrderDetailDelivery (m);
+						BuildOrderDetailDelivery (mergedOrder);
 					}
 					break;
 			}
@@ -297,7 +297,7 @@ namespace MobileScan.AndroidUI.Activities
 			}
 			var textView = new TextView (this) {Text = text};
 			// Bold wins over italic only when both are set, giving bold italic.
-			if (bold && italic != false) {
+			if (bold && italic) {
 				textView.SetTypeface (null, TypefaceStyle.BoldItalic);
 			} else if (bold) {
 				textView.SetTypeface (null, TypefaceStyle.Bold);
@@ -308,7 +308,7 @@ namespace MobileScan.AndroidUI.Activities
 				// Blank lines use a 6 pixel text size so they make a small gap, not a full line.
 				textView.SetTextSize (ComplexUnitType.Px, 6f);
 			} else {
-				textView.SetTextSize (ComplexUnitType.Px, (float)Resources.GetDimensionPixelSize (bold ? Resource.Dimension.text_font_size_large : Resource.Dimension.text_font_size_medium));
+				textView.SetTextSize (ComplexUnitType.Px, Resources.GetDimensionPixelSize (bold ? Resource.Dimension.text_font_size_large : Resource.Dimension.text_font_size_medium));
 			}
 			textView.SetPadding (Resources.GetDimensionPixelSize (Resource.Dimension.padding_medium), 0, 0, 0);
 			textView.Gravity = centered ? GravityFlags.Center : textView.Gravity;

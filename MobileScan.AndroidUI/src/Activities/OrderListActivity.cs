@@ -27,8 +27,6 @@ namespace MobileScan.AndroidUI.Activities {
         Theme = "@android:style/Theme.Holo.Light",
         ScreenOrientation = ScreenOrientation.Portrait)]
     public class OrderListActivity : BaseScanActivity, LoginDialog.IOnCompleteListener {
-        ListView orderListView;
-        OrderListRoutedAdapter orderListAdapter;
         Android.App.ActionBar.Tab routedTab;
         Android.App.ActionBar.Tab hotshotTab;
         Android.App.Fragment[] fragments;
@@ -151,9 +149,9 @@ namespace MobileScan.AndroidUI.Activities {
             SetRefreshButtonColor(dataToSend);
         }
 
-        Android.App.ActionBar.Tab AddTabToActionBar(string labelResourceId, int iconResourceId) {
+        Android.App.ActionBar.Tab AddTabToActionBar(string label, int iconResourceId) {
             var tab = ActionBar.NewTab();
-            tab.SetText(labelResourceId);
+            tab.SetText(label);
             tab.SetIcon(iconResourceId);
             tab.TabSelected += TabOnTabSelected;
             ActionBar.AddTab(tab);
@@ -175,9 +173,9 @@ namespace MobileScan.AndroidUI.Activities {
         }
 
         public override bool OnPrepareOptionsMenu(IMenu menu) {
-            var signouItem = menu.FindItem(Resource.Id.signOutMenuItem);
-            var signoutItemMessage = LoggedIn() ? "Sign out" : "Sign in";
-            signouItem.SetTitle(signoutItemMessage);
+            var signOutItem = menu.FindItem(Resource.Id.signOutMenuItem);
+            var signOutItemTitle = LoggedIn() ? "Sign out" : "Sign in";
+            signOutItem.SetTitle(signOutItemTitle);
 
             return base.OnPrepareOptionsMenu(menu);
         }
@@ -311,21 +309,21 @@ namespace MobileScan.AndroidUI.Activities {
                         routeHelper.Routes().First().RouteDate, backEnd, routeLoginResult);
                     break;
                 default:
-                    var selectRts = new List<SelectDownloadRoute>();
-                    var tempList = App.Current.Db.Order.RoutedOrderList().ToList();
+                    var selectRoutes = new List<SelectDownloadRoute>();
+                    var routedOrders = App.Current.Db.Order.RoutedOrderList().ToList();
                     // Routes that already have orders on the device are pre-marked in the picker.
                     // Matching is by RouteId only, so the same route on another date also shows as
                     // downloaded.
                     var downloadedRoutes =
-                        tempList.GroupBy(e => e.RouteWithDate)
+                        routedOrders.GroupBy(e => e.RouteWithDate)
                             .Select(g => g.First().RouteId)
                             .ToList();
                     routeHelper.Routes()
                         .ForEach(
                             rt => {
-                                selectRts.Add(new SelectDownloadRoute(rt.RouteId, rt.RouteDate, downloadedRoutes.Contains(rt.RouteId)));
+                                selectRoutes.Add(new SelectDownloadRoute(rt.RouteId, rt.RouteDate, downloadedRoutes.Contains(rt.RouteId)));
                             });
-                    var listAdapter = new RouteSelectAdapter(this, selectRts);
+                    var listAdapter = new RouteSelectAdapter(this, selectRoutes);
                     var builder = new AlertDialog.Builder(this);
                     builder.SetTitle("Select Route(s)");
 

@@ -66,20 +66,20 @@ namespace MobileScan.AndroidUI.Activities
             var expectedPieces = items.Where(item => item.Expected).Sum(item => item.ExpectedPieces);
             var actualExpectedPieces = items.Where(item => item.Expected && (string.IsNullOrEmpty(item.ExceptionCode))).Sum(item => item.ActualPieces);
             var actualUnexpectedPieces = items.Where(item => !item.Expected).Sum(item => item.ActualPieces);
-            var totaltext = "Total Pcs: ";
+            var totalText = "Total Pcs: ";
             if (expectedPieces == 0)
             {
-                totaltext += actualUnexpectedPieces;
+                totalText += actualUnexpectedPieces;
             }
             else
             {
-                totaltext += actualExpectedPieces + "/" + expectedPieces;
+                totalText += actualExpectedPieces + "/" + expectedPieces;
                 if (actualUnexpectedPieces > 0)
                 {
-                    totaltext += "  (+" + actualUnexpectedPieces + ")";
+                    totalText += "  (+" + actualUnexpectedPieces + ")";
                 }
             }
-            totalPieces.Text = totaltext;
+            totalPieces.Text = totalText;
 
             signatureParent = FindViewById<RelativeLayout>(Resource.Id.SignatureParent);
 

@@ -15,10 +15,10 @@ namespace MobileScan.AndroidUI.Adapters
         readonly Activity context;
         private string selectedItem;
 
-        public ItemManualAddAdapter(Activity activity, string currentSelectedItem, IEnumerable<string> ItemList)
+        public ItemManualAddAdapter(Activity activity, string currentSelectedItem, IEnumerable<string> itemList)
         {
             selectedItem = currentSelectedItem;
-            items = ItemList.ToList();
+            items = itemList.ToList();
             context = activity;
         }
 

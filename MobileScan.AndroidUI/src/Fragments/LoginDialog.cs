@@ -50,14 +50,14 @@ namespace MobileScan.AndroidUI.Fragments {
             // Cancel reports Canceled = true with empty fields, which lets the listener tell it
             // apart from a failed login whose Canceled stays false.
             cancelButton.Click += (sender, args) => {
-                var cancel = new LoginDialogResult {
+                var canceledResult = new LoginDialogResult {
                     DriverId = string.Empty,
                     Password = string.Empty,
                     Success = false,
                     ErrorMessage = string.Empty,
                     Canceled = true
                 };
-                mListener.OnLoginComplete(cancel);
+                mListener.OnLoginComplete(canceledResult);
                 Dismiss();
             };
             return view;
@@ -101,7 +101,7 @@ namespace MobileScan.AndroidUI.Fragments {
                     progressBar.Visibility = ViewStates.Gone;
                     // Driver number and password are cleared on failure, so the listener only ever
                     // receives credentials that the back end has accepted.
-                    var loginErrorMessage = new LoginDialogResult {
+                    var failedLoginResult = new LoginDialogResult {
                         DriverId = string.Empty,
                         Password = string.Empty,
                         Success = false,
@@ -109,7 +109,7 @@ namespace MobileScan.AndroidUI.Fragments {
                         Canceled = false
                     };
                     progressBar.Visibility = ViewStates.Gone;
-                    mListener.OnLoginComplete(loginErrorMessage);
+                    mListener.OnLoginComplete(failedLoginResult);
                     Dismiss();
                     break;
             }

@@ -11,7 +11,7 @@ namespace MobileScan.Tests
     public class AppTests
     {
         [Fact]
-        public void A1_Start_and_sign_in()
+        public void Start_and_sign_in()
         {
             var s = new AppSession();
             Assert.Contains("dialogTitle: Sign in", s.Screen);
@@ -38,7 +38,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public void A2_Download_follows_the_drivers_routes()
+        public void Download_follows_the_drivers_routes()
         {
             var hotShotsOnly = SignedIn("300");
             Assert.Contains("[Routed (0)]  *[Hotshot (1)]", hotShotsOnly.Screen);
@@ -58,7 +58,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public void A3_Order_list_tabs_open_the_tapped_order()
+        public void Order_list_tabs_open_the_tapped_order()
         {
             var s = SignedIn("100", 0, 1);
             Assert.Contains("*[Routed (8)]  [Hotshot (1)]", s.Screen);
@@ -70,7 +70,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public void A4_Scans_on_the_order_list_open_orders_and_take_the_arrival_code()
+        public void Scans_on_the_order_list_open_orders_and_take_the_arrival_code()
         {
             var s = SignedIn("100", 0);
             s.Do("scan M412306K07488156734");
@@ -93,7 +93,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public void A4_An_arrival_code_without_a_load_order_waits_for_the_next_download_for_two_hours()
+        public void An_arrival_code_without_a_load_order_waits_for_the_next_download_for_two_hours()
         {
             var s = SignedIn("100");
             s.Do("scan ARR1", "dialog positive", "click refreshImageButton", "dialog item 0", "dialog negative");
@@ -111,7 +111,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public void A5_Refresh_sends_unsent_data_instead_of_downloading()
+        public void Refresh_sends_unsent_data_instead_of_downloading()
         {
             var s = SignedIn("200");
             var order = s.Order("2001", OrderClassEnum.Delivery);
@@ -127,7 +127,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public void A6_Sign_out_asks_again_with_unsent_data_and_remove_orders_keeps_it()
+        public void Sign_out_asks_again_with_unsent_data_and_remove_orders_keeps_it()
         {
             var s = SignedIn("200");
             s.Do("menu signOutMenuItem", "dialog positive");
@@ -154,7 +154,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public void A7_Order_detail_merges_orders_by_tap_and_auto_merge()
+        public void Order_detail_merges_orders_by_tap_and_auto_merge()
         {
             var s = SignedIn("100", 0);
             s.Do("scan INV-5001", "click mergeButton");
@@ -176,7 +176,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public void A7_Order_detail_exceptions_map_and_arrival_scan()
+        public void Order_detail_exceptions_map_and_arrival_scan()
         {
             var s = SignedIn("100", 0);
             s.Do("scan INV-5003");
@@ -203,7 +203,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public void A8_Item_scanning_counts_asks_once_for_unexpected_and_offers_item_options()
+        public void Item_scanning_counts_asks_once_for_unexpected_and_offers_item_options()
         {
             var s = SignedIn("100", 0);
             s.Do("scan INV-5001", "click nextButton", "scan M412306K0000362402");
@@ -245,7 +245,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public void A8_Load_and_empty_bin_orders_finish_on_the_scan_screen()
+        public void Load_and_empty_bin_orders_finish_on_the_scan_screen()
         {
             var s = SignedIn("100", 0);
             s.Do("item orderList 0", "click nextButton");
@@ -263,7 +263,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public void A8_Verify_complete_caps_extra_pieces_per_item_and_the_camera_drops_quick_repeats()
+        public void Verify_complete_caps_extra_pieces_per_item_and_the_camera_drops_quick_repeats()
         {
             var s = SignedIn("100", 0);
             s.Do("scan INV-5001", "click nextButton", "scan X0", "dialog positive", "click itemScan_cameraBtn", "camera U1", "camera U1");
@@ -277,7 +277,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public void A9_Proof_of_delivery_keeps_names_and_takes_one_signature()
+        public void Proof_of_delivery_keeps_names_and_takes_one_signature()
         {
             var s = SignedIn("200");
             s.Do("item orderList 0", "click nextButton", "scan M512000A0000000001", "click itemScan_nextBtn",
@@ -304,7 +304,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public void A9_A_return_order_is_sent_after_validation_and_goes_back_to_the_list()
+        public void A_return_order_is_sent_after_validation_and_goes_back_to_the_list()
         {
             var s = SignedIn("100", 0);
             s.Do("scan RET-5004", "click nextButton", "click itemScan_nextBtn");
@@ -320,7 +320,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public void A10_Returns_are_scanned_counted_and_completed_with_merged_orders()
+        public void Returns_are_scanned_counted_and_completed_with_merged_orders()
         {
             var s = SignedIn("100", 0);
             s.Do("scan INV-5001", "click mergeButton", "dialog item 0", "dialog positive", "click nextButton",
@@ -349,7 +349,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public void A11_The_background_send_uploads_and_colours_the_refresh_button()
+        public void The_background_send_uploads_and_colours_the_refresh_button()
         {
             var s = SignedIn("200");
             var order = s.Order("2001", OrderClassEnum.Delivery);

@@ -27,7 +27,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public async Task L1_Login_answers_from_the_servers_data_and_LoginError_without_a_server()
+        public async Task Login_answers_from_the_servers_data_and_LoginError_without_a_server()
         {
             Assert.Equal(LoginResultEnum.Success, await LoginHelper.Login("100", "pass100", BackendSystemEnum.Cxt));
             Assert.Equal(LoginResultEnum.InvalidPassword, await LoginHelper.Login("100", "wrong", BackendSystemEnum.Cxt));
@@ -38,7 +38,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public async Task L2_Routes_are_empty_before_a_call_then_the_drivers_routes()
+        public async Task Routes_are_empty_before_a_call_then_the_drivers_routes()
         {
             var helper = new RouteHelper();
             Assert.Empty(helper.Routes());
@@ -47,7 +47,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public async Task L3_Download_stores_orders_items_codes_and_links_hot_shot_names()
+        public async Task Download_stores_orders_items_codes_and_links_hot_shot_names()
         {
             var helper = new DownloadHelper();
             Assert.Equal(DownloadResultEnum.UnknownError, helper.RoutedResult());
@@ -66,7 +66,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public async Task L3_A_new_download_removes_left_out_orders_with_their_items_and_keeps_ready_to_send_ones()
+        public async Task A_new_download_removes_left_out_orders_with_their_items_and_keeps_ready_to_send_ones()
         {
             var db = await Download("100", "pass100", "GRP004A,GRP004B");
             var leftOut = db.Order.Get("6001", OrderClassEnum.Delivery);
@@ -88,7 +88,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public async Task L3_Download_results_for_no_route_and_unknown_route()
+        public async Task Download_results_for_no_route_and_unknown_route()
         {
             var helper = new DownloadHelper();
             await helper.GetOrders("300", "pass300", "dev", null, "", BackendSystemEnum.Cxt, "");
@@ -102,7 +102,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public async Task L4_Upload_sends_ready_orders_with_items_and_deletes_them_only_on_success()
+        public async Task Upload_sends_ready_orders_with_items_and_deletes_them_only_on_success()
         {
             var db = await Download("200", "pass200", "R200");
             Assert.Equal(UploadResultEnum.NoDataSent, await UploadHelper.UploadOrders(db, "200", "dev", "1.0", "m", false, "", BackendSystemEnum.Cxt));
@@ -125,7 +125,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public async Task L5_Gps_points_are_stamped_with_the_time_zone_and_uploaded()
+        public async Task Gps_points_are_stamped_with_the_time_zone_and_uploaded()
         {
             var db = TestServer.NewDb();
             Assert.Equal(UploadResultEnum.NoDataSent, await UploadHelper.UploadGps(db, "dev", BackendSystemEnum.Cxt));
@@ -138,7 +138,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public void L6_Signature_strokes_round_trip_through_text()
+        public void Signature_strokes_round_trip_through_text()
         {
             var helper = new SignaturePointHelper(200, 400);
             Assert.Equal(string.Empty, helper.ToString());
@@ -164,7 +164,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public async Task L7_Order_queries_for_lists_merges_barcodes_and_removal()
+        public async Task Order_queries_for_lists_merges_barcodes_and_removal()
         {
             var db = await Download("100", "pass100", "GRP004A");
             var primary = db.Order.Get("5001", OrderClassEnum.Delivery);
@@ -202,7 +202,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public async Task L7_Exception_codes_by_type_language_and_profile()
+        public async Task Exception_codes_by_type_language_and_profile()
         {
             var db = await Download("200", "pass200", "R200");
             Assert.Equal(new[] { "REF", "CLS" }, db.ExceptionCode.GetForOrders(LanguageEnum.English, "").Select(c => c.Code));
@@ -213,7 +213,7 @@ namespace MobileScan.Tests
         }
 
         [Fact]
-        public void L8_Sample_data_loads_once_however_often_it_is_called()
+        public void Sample_data_loads_once_however_often_it_is_called()
         {
             var db = TestServer.NewDb();
             db.LoadTestData();

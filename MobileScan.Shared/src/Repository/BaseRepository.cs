@@ -3,7 +3,7 @@ using MobileScan.Shared.Database;
 namespace MobileScan.Shared.Repository
 {
     /// <summary>
-    /// Each repository wraps one table; TableName has to match the table SQLite.Net created for the
+    /// Each repository wraps one table; TableName has to match the table sqlite-net created for the
     /// model.
     /// </summary>
     public abstract class BaseRepository
